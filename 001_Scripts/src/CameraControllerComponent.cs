@@ -317,7 +317,7 @@ public class CameraControllerComponent : Template
     }
 
 
-    public static void DirectionCameraShake(Vector3 direction, float period, float amplitude, float duration, float ex, float TimeMulti)
+    public static void DirectionCameraShake(Vector3 direction, float period = 2f, float amplitude = 0.5f, float duration = 1f, float ex = 3f, float TimeMulti = 1f)
     {
         // Clears the random shake so only the directional one plays.
         if (shakeIntensity > 0f) shakeIntensity = 0f;

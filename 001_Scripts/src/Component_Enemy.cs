@@ -1,4 +1,3 @@
-using MonoEngine;
 using System;
 using System.Collections.Generic;
 
@@ -1768,7 +1767,7 @@ public class Component_Enemy: Template
         {
             mPathfindTarget = goal;
             mPathFound.Clear();
-            mPathFound.AddRange(MonoEngine.Pathfinding.GetPath(curr, mPathfindTarget));
+            mPathFound.AddRange(Pathfinding.GetPath(curr, mPathfindTarget));
 
             StopMove();
 

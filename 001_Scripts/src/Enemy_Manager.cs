@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ZenlalioAssets.Scripts;
 
 /// <summary>
 /// Central registry for enemies, spawners, patrol paths and lights. It also tracks the live enemy

@@ -11,7 +11,8 @@ public enum ePlayerState
 	TransformingShade,
 	TransformingNightmare,
 	Attack,
-	Chewing
+	Chewing,
+	Normal = Shade
 }
 
 public enum eEnemyState

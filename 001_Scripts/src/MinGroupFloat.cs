@@ -33,7 +33,7 @@ public class MinGroupFloat
 	//getter
 	public static implicit operator float(MinGroupFloat x) => x.m_value;
 
-	public void Apply(float value, object owner, int priority)
+	public void Apply(float value, object owner, int priority = 0)
 	{
 		// Each owner holds at most one entry; applying again replaces its value and priority.
 		ValueInfo valueInfo = m_valueInfos.Find(x => x.m_owner == owner);

@@ -1,4 +1,3 @@
-using MonoEngine;
 
 /// <summary>
 /// A component that helps with UI movement.

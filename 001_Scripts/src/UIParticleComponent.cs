@@ -1,4 +1,3 @@
-using MonoEngine;
 using System;
 
 public class UIParticleComponent : Template

@@ -1,0 +1,11 @@
+namespace WELLEVIO
+{
+    public static class Program
+    {
+        public static void Main()
+        {
+            using (var game = Game.Instance)
+                game.Run();
+        }
+    }
+}
