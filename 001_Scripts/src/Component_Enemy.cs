@@ -2057,6 +2057,24 @@ public class Component_Enemy: Template
         mChildAnimator.SetValue("isHop", false);
     }
 
+    /// <summary>
+    /// A walking enemy that bumps a resting prop within mThrowableNearbyRange hops over it; offset
+    /// is how far the prop must move, straight away from the enemy, to clear that range.
+    /// </summary>
+    public bool QueryHopOver(Transform t, out Vector2 offset)
+    {
+        offset = Vector2.ZERO;
+        Vector2 diff = new Vector2(t.globalPosition - transform.globalPosition);
+        float distance = diff.GetMagnitude();
+        if (!mIsMoving || mIsHopping || distance >= mThrowableNearbyRange)
+            return false;
+
+        mIsHopping = true;
+        mChildAnimator.SetValue("isHop", true);
+        offset = diff.Normalize() * (mThrowableNearbyRange - distance);
+        return true;
+    }
+
     //Shared so that every grand priest uses the same name
     private static string sGrandPriestName = null;
     protected void GrabName()

@@ -298,6 +298,25 @@ public class Enemy_Manager : Template
         distanceOut = (float)Math.Sqrt(distanceOut);
     }
 
+    /// <summary>
+    /// Sums the directions away from every other live enemy within radius; false when there is none
+    /// to avoid, else dir is the unit direction to steer.
+    /// </summary>
+    public bool FlockingAvoidanceBehaviour(Vector3 position, float radius, out Vector2 dir)
+    {
+        dir = Vector2.ZERO;
+        foreach (Component_Enemy enemy in GetNearbyEnemies(position, radius))
+        {
+            Vector3 away = position - enemy.transform.globalPosition;
+            if (enemy.GetCurrentState() != eEnemyState.Dead && away.GetSquaredMagnitude() > 0.0f)
+                dir += new Vector2(away).Normalize();
+        }
+        if (dir == Vector2.ZERO)
+            return false;
+        dir.Normalize();
+        return true;
+    }
+
     public void GetLightsInRange(Vector2 position, float range, out List<LightComponentCS> lightListOut, out List<float> distanceListOut)
     {
         lightListOut = new List<LightComponentCS>();

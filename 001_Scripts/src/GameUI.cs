@@ -422,8 +422,8 @@ public class GameUI : Template
         }
         else
         {
-            // The transform prompt follows the player only in the SPIDER state.
-            if (PlayerControllerComponent.GetCurrState() == PlayerControllerComponent.State.SPIDER)
+            // The transform prompt follows the player only in Shade, the form it transforms from.
+            if (PlayerControllerComponent.GetCurrState() == ePlayerState.Shade)
             {
                 Vector3 playerScreen = UI.ScreenPosFromEntity(playerGO.goId);
                 propTransformGO.transform.position = MathHelper.Lerp(propTransformGO.transform.position, playerScreen + new Vector3(-0.1f, -0.1f, 0.0f), Time.deltaTime * 2.0f);

@@ -24,8 +24,8 @@ public class PlayerAngleComponent : Template
   {
     if (playerGO != null)
     {
-      // While dashing, the light keeps its last position and rotation.
-      if (PlayerControllerComponent.GetCurrState() != eAttackState.eDashing)
+      // While attacking, the light keeps its last position and rotation.
+      if (PlayerControllerComponent.GetCurrState() != ePlayerState.Attack)
       {
         timer += Time.deltaTime;
         if (PlayerControllerComponent.AimedObject && !PlayerControllerComponent.GrabbingObject)

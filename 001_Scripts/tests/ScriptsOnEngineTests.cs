@@ -1,0 +1,116 @@
+using System.Linq;
+using EngineHost;
+using Xunit;
+
+// The engine stand-in is one static world, so tests that use it run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>The game's scripts run on the engine stand-in, as the engine would run them.</summary>
+public class ScriptsOnEngineTests
+{
+    public ScriptsOnEngineTests()
+    {
+        // Registers the internal calls before any script is touched.
+        Engine.Reset();
+    }
+
+    static uint Widget<T>(string name, float x, float y) where T : Template
+    {
+        uint e = Engine.CreateEntity(name, Engine.None, new Vector3(x, y, 0));
+        Engine.AddComponent<T>(e);
+        return e;
+    }
+
+    [Fact]
+    public void OptionsPanelMovesItsWidgetsAndItsPlusButtonRaisesTheVolume()
+    {
+        uint panel = Engine.CreateEntity("Options");
+        var options = Engine.AddComponent<Menu_OptionsAnimationYL>(panel);
+        uint title = Widget<EmptyComponent>("OptionsTitle", 0, 1);
+        Widget<ButtonComponent>("Options_BackButton", 0, -1);
+        Widget<EmptyComponent>("MasterVolumeTitle", 0, 0.5f);
+        uint plus = Widget<ButtonComponent>("Options_PlusVolumeButton", 0.5f, 0);
+        Widget<ButtonComponent>("Options_MinusVolumeButton", -0.5f, 0);
+        Widget<EmptyComponent>("Options_VolumeString", 0, 0);
+        Engine.StartAll();
+        MainMenuYL.scale = 0.9f;
+        Engine.Get(title).Widget(0).Scale = new Vector2(2, 1);
+        Audio.CurrentVolume = 5;
+
+        options.AssignMe(null, () => Audio.CurrentVolume++, () => Audio.CurrentVolume--, new Vector3(3, -3, 0));
+
+        Assert.Equal(new Vector3(3, -2, 0), Engine.Get(title).Position);
+        Assert.Equal(new Vector2(1.8f, 0.9f), Engine.Get(title).Widget(0).Scale);
+        Assert.Equal(new Vector3(3, -3, 0), Engine.Get(panel).Position);
+
+        // Hover the plus button long enough for it to take clicks, then click once.
+        Engine.Hovered = plus;
+        Engine.Frames(20);
+        Engine.Press(Input.KeyCode.MOUSE_LEFT);
+        Engine.Frame();
+        Engine.Release(Input.KeyCode.MOUSE_LEFT);
+        Engine.Frames(2);
+
+        Assert.Equal(6, Audio.CurrentVolume);
+        Assert.Equal(0.6f, Engine.Volume, 5);
+        Assert.Contains("play1shot Sounds/SFX/UI Sounds/UI_Select.oga", Engine.Events);
+    }
+
+    [Fact]
+    public void EscapeTwiceInACutsceneRunsTheTransitionAndLoadsTheNextMap()
+    {
+        Engine.Maps.AddRange(new[] { "Intro", "Level 1" });
+        Engine.Scenes["Intro"] = () =>
+        {
+            Engine.AddComponent<CutsceneCameraControllerComponent>(Engine.CreateEntity("Camera"));
+            Engine.AddComponent<EmptyComponent>(Engine.CreateEntity("EscToolTip"));
+        };
+        Engine.Scenes["Level 1"] = () => Engine.AddComponent<EmptyComponent>(Engine.CreateEntity("Floor"));
+        Engine.Prefabs["SpiderTransitionScreen"] = root =>
+        {
+            foreach (string part in new[] { "SpiderTransition1", "SpiderTransition2", "SpiderTransition3", "SpiderTransitionAni" })
+                Engine.AddComponent<EmptyComponent>(Engine.CreateEntity(part, root));
+            Engine.AddComponent<SpiderTransition>(root);
+        };
+        Engine.LoadMap("Intro");
+
+        // The first Escape only shows the tooltip.
+        Engine.Press(Input.KeyCode.Escape);
+        Engine.Frame();
+        Engine.Release(Input.KeyCode.Escape);
+        Engine.Frame();
+        Assert.DoesNotContain(Engine.Events, e => e.StartsWith("spawn"));
+        Engine.Press(Input.KeyCode.Escape);
+        Engine.Frame();
+        Engine.Release(Input.KeyCode.Escape);
+        Assert.Contains("spawn SpiderTransitionScreen -> 3", Engine.Events);
+
+        Engine.Frames(200);
+        Assert.Equal("Level 1", Engine.CurrentMap);
+        Assert.Equal("Level 1", Map._current);
+        Assert.Equal(new[] { "Floor" }, GOList.allGo.Select(go => Transform.GetName(go.goId)));
+        Assert.Single(Engine.Events, e => e.StartsWith("map load"));
+    }
+
+    [Fact]
+    public void LightManagerFadesTheSceneLightsTowardsItsTargets()
+    {
+        Engine.AddComponent<LightManager>(Engine.CreateEntity("Lights"));
+        Engine.StartAll();
+        LightManager.SetSpeed(6);
+        LightManager.SetAmbient(new Vector4(1, 0.5f, 0, 0));
+        LightManager.SetFog(new Vector4(0, 0, 1, 0));
+
+        // 6 per second at 60 frames a second: a tenth of the way each frame, alpha always 1.
+        Engine.Frame();
+        Assert.Equal(0.1f, Engine.AmbientColor.x, 4);
+        Assert.Equal(0.05f, Engine.AmbientColor.y, 4);
+        Assert.Equal(1f, Engine.AmbientColor.w);
+        Assert.Equal(0.1f, Engine.FogColor.z, 4);
+
+        Engine.Frames(120);
+        Assert.Equal(1f, Engine.AmbientColor.x, 3);
+        Assert.Equal(1f, Engine.FogColor.z, 3);
+        Assert.Equal(0f, Engine.DirectionalColor.x);
+    }
+}
