@@ -2059,19 +2059,19 @@ public class Component_Enemy: Template
 
     /// <summary>
     /// A walking enemy that bumps a resting prop within mThrowableNearbyRange hops over it; offset
-    /// is how far the prop must move, straight away from the enemy, to clear that range.
+    /// carries the prop across the enemy to the same distance on its far side, so the enemy walks on
+    /// past it.
     /// </summary>
     public bool QueryHopOver(Transform t, out Vector2 offset)
     {
         offset = Vector2.ZERO;
-        Vector2 diff = new Vector2(t.globalPosition - transform.globalPosition);
-        float distance = diff.GetMagnitude();
-        if (!mIsMoving || mIsHopping || distance >= mThrowableNearbyRange)
+        Vector2 diff = new Vector2(transform.globalPosition - t.globalPosition);
+        if (!mIsMoving || mIsHopping || diff.GetMagnitude() >= mThrowableNearbyRange)
             return false;
 
         mIsHopping = true;
         mChildAnimator.SetValue("isHop", true);
-        offset = diff.Normalize() * (mThrowableNearbyRange - distance);
+        offset = diff * 2.0f;
         return true;
     }
 

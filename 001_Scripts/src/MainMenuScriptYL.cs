@@ -57,7 +57,7 @@ public class MainMenuYL : Template
 		Light.SetFogColor(new Vector4(0.03137255f, 0.0627451f, 0.10980392f, 1.0f));
 		Camera.SetPerspective(false);
 		Camera.SetPanelWrite(0);
-		PanelCutsceneComponent.SetPanelTarget(0, new Vector4(0f, 1f, 0f, 1f));
+		PanelComponent.SetPanelTarget(0, new Vector4(0f, 1f, 0f, 1f));
 		Camera.rotation = new Vector2(-90, 30f);
 
 		m_currentPosition = transform.position;

@@ -10,7 +10,7 @@ class PanelComponent : Template
     /// Each rect is smoothed twice, from target to size to the lerped value, so panel edges ease in
     /// and out instead of moving at a constant rate.
     /// </summary>
-    List<Vector4> allPanelSize = new List<Vector4>(), allPanelSizeLerp = new List<Vector4>(), allPanelSizeTarget = new List<Vector4>();
+    static List<Vector4> allPanelSize = new List<Vector4>(), allPanelSizeLerp = new List<Vector4>(), allPanelSizeTarget = new List<Vector4>();
     public static bool panelActive = false;
 
     private GameObject cutsceneTextGO;
@@ -21,6 +21,7 @@ class PanelComponent : Template
     public override void Start()
     {
         cutsceneTextGO = GOList.FindGameObjectName("cutscene");
+        allPanelSize.Clear(); allPanelSizeLerp.Clear(); allPanelSizeTarget.Clear();
 
         allPanelSize.Add(new Vector4(0.0f, 1.0f, 0.0f, 1.0f)); // Game render
         allPanelSizeTarget.Add(new Vector4(0.0f, 1.0f, 0.0f, 1.0f)); // Game render
@@ -99,8 +100,9 @@ class PanelComponent : Template
         }
     }
 
-    private void SetPanelTarget(int id, Vector4 target)
+    public static void SetPanelTarget(int id, Vector4 target)
     {
-        allPanelSizeTarget[id] = target;
+        if (id < allPanelSizeTarget.Count)
+            allPanelSizeTarget[id] = target;
     }
 }

@@ -266,8 +266,7 @@ namespace EngineHost
             static IntPtr Internal_MapAllStrings() { return NewStringArray(Engine.Maps.ToArray()); }
             static IntPtr Internal_MapAllSceneStrings() { return NewStringArray(Engine.SceneNames.ToArray()); }
             static void Internal_MapLoad(IntPtr mapname) { Engine.RequestMap(Str(mapname)); }
-            // the first map is the main menu
-            static void Internal_MapLoadMainMenu() { Engine.RequestMap(Engine.Maps.Count > 0 ? Engine.Maps[0] : Engine.CurrentMap); }
+            static void Internal_MapLoadMainMenu() { Engine.RequestMap(Engine.MainMenuMap); }
             static void Internal_MapQuit() { Engine.QuitRequested = true; Engine.Event("quit"); }
             static IntPtr Internal_Internal_GetCurrentMapName() { return NewString(Engine.CurrentMap); }
         }
