@@ -8,4 +8,4 @@ dotnet build 002_WELLEVIO/tests/WELLEVIOTests.csproj
 packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
 mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" 001_Scripts/tests/bin/Debug/net48/ScriptsTests.dll
 mono 001_Scripts/example/bin/Debug/net48/Example.exe >/dev/null  # the scripts' example run on the engine stand-in must start and finish
-xvfb-run -a dotnet test 002_WELLEVIO/tests/WELLEVIOTests.csproj --no-build
+ALSOFT_DRIVERS=null xvfb-run -a dotnet test 002_WELLEVIO/tests/WELLEVIOTests.csproj --no-build

@@ -1,9 +1,5 @@
-using FarseerPhysics.Dynamics;
-using FarseerPhysics.Collision.Shapes;
-using FarseerPhysics.Dynamics.Contacts;
 using Microsoft.Xna.Framework;
 using System;
-using WELLEVIO.Sound;
 using System.Runtime.CompilerServices;
 
 namespace WELLEVIO

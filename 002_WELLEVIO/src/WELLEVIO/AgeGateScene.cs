@@ -104,7 +104,7 @@ namespace WELLEVIO
 			inputContainer.AddChild(inputBackground);
 
 			// Create the Input Label
-			inputLabel = new Text("", new TextStyle(Game.Instance.Assets.GetSpriteFont("PJMasks-Regular"), Microsoft.Xna.Framework.Color.White));
+			inputLabel = new Text("", new TextStyle(Game.Instance.Assets.GetSpriteFont("MidaRo-Regular"), Microsoft.Xna.Framework.Color.White));
 			inputLabel.SetAnchor(0.5f);
 			inputLabel.SetScale(0.9f);
 			inputLabel.Y = 20;

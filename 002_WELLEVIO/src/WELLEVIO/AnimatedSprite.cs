@@ -73,7 +73,7 @@ namespace WELLEVIO
         /// Create object from texture region
         /// </summary>
         /// <param name="frames"></param>
-        public AnimatedSprite(TextureRegion2D[] frames) : base(frames[0])
+        public AnimatedSprite(params TextureRegion2D[] frames) : base(frames[0])
         {
             // Define our signals
             signals.animationComplete = new Signal();

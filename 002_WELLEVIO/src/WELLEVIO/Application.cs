@@ -2,11 +2,10 @@ using System;
 
 using Microsoft.Xna.Framework;
 
-using TweenX;
 
 using WELLEVIO.Core;
 using Newtonsoft.Json.Linq;
-using WELLEVIO.Utils;
+using static WELLEVIO.Utils;
 
 namespace WELLEVIO
 {
@@ -38,6 +37,7 @@ namespace WELLEVIO
 			ShowSplashScene();
 		}
 
+#if false // Nothing calls ShowTestScene, and the code base holds no TestScene.
 		public BaseScene ShowTestScene()
 		{
 			TestScene scene = new TestScene();
@@ -58,6 +58,7 @@ namespace WELLEVIO
 			);
 			return scene;
 		}
+#endif
 
 		public BaseScene ShowSplashScene()
 		{
@@ -612,7 +613,7 @@ namespace WELLEVIO
 					scene.Appear();
 				}
 			);
-			Audio.PlayMusic(Utils.Utils.SelectRandom("music_results_loop_01", "music_results_loop_02"));
+			Audio.PlayMusic(Utils.SelectRandom("music_results_loop_01", "music_results_loop_02"));
 			Tracking.Track("screen_level_complete_" + Game.Instance.Common.selectedCharacter);
 			Tracking.Track("endlevel_" + Game.Instance.Common.selectedCharacter);
 			Game.Instance.BackAction = null;
@@ -798,7 +799,7 @@ namespace WELLEVIO
 			// while the preloader is on screen instead of the previous scene still using the old
 			// atlas.
 			ShowRacePreloaderScene();
-			Utils.Utils.Delay(1f, delegate ()
+			Utils.Delay(1f, delegate ()
 			{
 				if (Game.Instance.Common.gameAtlas != null)
 				{

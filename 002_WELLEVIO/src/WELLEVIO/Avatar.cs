@@ -49,7 +49,7 @@ namespace WELLEVIO {
             Side.AddChild(SideIcon);
 
             // Starts with placeholder text; callers update CrystalLabel with the real count.
-            CrystalLabel = new Text("99", new TextStyle(Game.Instance.Assets.GetSpriteFont("PJMasks-Regular"), Color.White));
+            CrystalLabel = new Text("99", new TextStyle(Game.Instance.Assets.GetSpriteFont("MidaRo-Regular"), Color.White));
             CrystalLabel.SetAnchor(0.5f);
             CrystalLabel.SetPosition(108, 46);
             CrystalLabel.SetScale(0.6f);

@@ -3,7 +3,6 @@ using System;
 using Microsoft.Xna.Framework;
 using WELLEVIO;
 using WELLEVIO.Core;
-using WELLEVIO.Scripting;
 
 namespace WELLEVIO
 {

@@ -134,6 +134,8 @@ namespace WELLEVIO
             }
         }
 
+        public new ButtonSignalsObject Signals { get { return (ButtonSignalsObject)base.Signals; } protected set { base.Signals = value; } }
+
         public string UpSoundName { get; set; }
         public string OverSoundName { get; set; }
         public string DownSoundName { get; set; }

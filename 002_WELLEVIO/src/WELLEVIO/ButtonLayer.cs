@@ -12,6 +12,6 @@ namespace WELLEVIO
         public Button Current { get { return buttons[index]; } }
 
         public ButtonLayer() { }
-        public ButtonLayer(Button[] _buttons) { buttons = _buttons; }
+        public ButtonLayer(params Button[] _buttons) { buttons = _buttons; }
     }
 }

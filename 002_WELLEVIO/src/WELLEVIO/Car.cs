@@ -134,7 +134,7 @@ namespace WELLEVIO
             boostDelay = Utils.Delay(duration, () => StopBoost(powerReset));
         }
 
-        public virtual void StopBoost(bool powerReset)
+        public virtual void StopBoost(bool powerReset = true)
         {
             Boost = 1;
             if (boostDelay != null) boostDelay.Stop();

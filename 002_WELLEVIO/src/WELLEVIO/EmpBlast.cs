@@ -107,7 +107,7 @@ namespace WELLEVIO
 		}
 
 
-		public bool CollideWith (RaceEntity entityA)
+		public override bool CollideWith (RaceEntity entityA)
 		{
 			return false;
 		}

@@ -68,12 +68,13 @@ namespace WELLEVIO {
         }
         public override void Resize()
         {
-            base.Resize();
+#if ANDROID
             // Forcing full screen to sit over the status bar
             int uiOptions = (int)Android.Views.SystemUiFlags.LayoutStable | (int)Android.Views.SystemUiFlags.LayoutHideNavigation | (int)Android.Views.SystemUiFlags.LayoutFullscreen | (int)Android.Views.SystemUiFlags.HideNavigation | (int)Android.Views.SystemUiFlags.Fullscreen | (int)Android.Views.SystemUiFlags.ImmersiveSticky;
             // Re-applied on every resize, since these visibility flags are set on the window's
             // decor view and have to be set again to keep the bars hidden.
             Microsoft.Xna.Framework.Game.Activity.Window.DecorView.SystemUiVisibility = (Android.Views.SystemUiFlags)uiOptions;
+#endif
             Graphics.PreferredBackBufferWidth = Microsoft.Xna.Framework.Graphics.GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Width;
             Graphics.PreferredBackBufferHeight = Microsoft.Xna.Framework.Graphics.GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Height;
             Graphics.ApplyChanges();

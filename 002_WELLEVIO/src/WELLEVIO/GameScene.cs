@@ -4,11 +4,8 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Newtonsoft.Json;
-using WELLEVIO.Digital;
 using MonoGame.Extended.BitmapFonts;
 using WELLEVIO.Core;
-using WELLEVIO.Core.Data;
-using WELLEVIO.Core.Sprites;
 
 namespace WELLEVIO
 {

@@ -3,7 +3,7 @@ namespace WELLEVIO {
 		public int id;
 		public SpriteText label;
 		public KeypadButton(TextureRegion2D normal, TextureRegion2D over = null, TextureRegion2D down = null, TextureRegion2D icon = null) : base(normal, over, down, icon) {
-			label = new SpriteText("", Game.Instance.Assets.GetBitmapFont("pjmasks_reg_82"));
+			label = new SpriteText("", Game.Instance.Assets.GetBitmapFont("midaro_reg_82"));
 			label.SetAnchor(0.5f);
 			label.SetPosition(-2, -22);
 			AddChild(label);

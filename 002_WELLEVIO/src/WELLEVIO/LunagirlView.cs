@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using Microsoft.Xna.Framework;
 using WELLEVIO;
 using WELLEVIO.Core;
-using WELLEVIO.Scripting;
 using Spine;
 
 namespace WELLEVIO

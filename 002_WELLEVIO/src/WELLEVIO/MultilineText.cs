@@ -77,9 +77,9 @@ namespace WELLEVIO
             set { _anchor = value; }
         }
 
-        public MultilineText(string text, TextStyle style = default(TextStyle))
+        public MultilineText(string value, TextStyle style = default(TextStyle))
         {
-            this.text = text;
+            this.text = value;
             this.Style = style;
 
             AddChild(holder);

@@ -1,6 +1,4 @@
-using GameGlobals;
 using Microsoft.Xna.Framework;
-using FarseerPhysics.Dynamics;
 
 namespace WELLEVIO
 {

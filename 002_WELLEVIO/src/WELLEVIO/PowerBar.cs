@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using WELLEVIO.Core;
-using WELLEVIO.Interactor;
 using Spine;
 
 namespace WELLEVIO

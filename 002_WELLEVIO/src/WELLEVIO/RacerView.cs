@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 
 using WELLEVIO;
 using WELLEVIO.Core;
-using WELLEVIO.Scripting;
 
 namespace WELLEVIO
 {

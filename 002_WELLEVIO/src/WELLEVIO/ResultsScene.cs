@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using WELLEVIO;
 using WELLEVIO.Core;
 using WELLEVIO.Particles;
-using WELLEVIO.Platform;
 
 namespace WELLEVIO
 {
@@ -662,7 +661,7 @@ namespace WELLEVIO
             }
             else
             {
-                unlockLabel = new Text(Game.Instance.GetTranslation("new_level_unlocked"), new TextStyle(Game.Instance.Assets.GetSpriteFont("PJMasks-Regular"), default(Color).FromHex("#01FED0")));
+                unlockLabel = new Text(Game.Instance.GetTranslation("new_level_unlocked"), new TextStyle(Game.Instance.Assets.GetSpriteFont("MidaRo-Regular"), default(Color).FromHex("#01FED0")));
             }
 
             unlockLabel.SetPosition(0, -54);

@@ -7,12 +7,12 @@ namespace WELLEVIO
 {
     public class RobotAI : Container
     {
-        public Spine.Spine View { get; protected set; }
+        public Spine View { get; protected set; }
         public bool PlaySounds { get; set; } = true;
 
         public RobotAI()
         {
-            View = new Spine.Spine(Game.Instance.Assets.GetSpineData("pj_robot")) { Position = new Vector2(), Scale = new Vector2(0.25f, 0.25f) };
+            View = new Spine(Game.Instance.Assets.GetSpineData("pj_robot")) { Position = new Vector2(), Scale = new Vector2(0.25f, 0.25f) };
             // A 0.2 s crossfade between every pair of animations.
             View.StateData.DefaultMix = 0.2f;
             View.State.SetAnimation(0, "closed", true);
@@ -51,7 +51,7 @@ namespace WELLEVIO
             }
         }
 
-        protected void OnAnimationEvent(TrackEntry entry, Spine.Event e)
+        protected void OnAnimationEvent(TrackEntry entry, global::Spine.Event e)
         {            
             // PlaySounds mutes only the event sounds, not the animation.
             if(PlaySounds == false){

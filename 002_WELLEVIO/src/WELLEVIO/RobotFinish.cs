@@ -9,7 +9,7 @@ namespace WELLEVIO
 {
     public class RobotFinish : Container
     {        
-        Spine.Spine view;
+        Spine view;
         Emitter emitter;
         public Action Callback;
 
@@ -34,7 +34,7 @@ namespace WELLEVIO
                 assets.GetTextureRegion("result_star_particle_03")
             }, cfg);
 
-            view = new Spine.Spine(assets.GetSpineData("pj_robot"));
+            view = new Spine(assets.GetSpineData("pj_robot"));
             view.SetScale(0.25f);
 
             view.StateData.DefaultMix = 0.2f;
@@ -52,7 +52,7 @@ namespace WELLEVIO
             emitter.UpdateOwnerPos(Game.Instance.VirtualScreenDimensions.Width * 0.5f, Game.Instance.VirtualScreenDimensions.Height * 0.5f - 140);
         }
 
-        public void Enter(bool isWin)
+        public void Enter(bool isWin = true)
         {
             view.Visible = true;
 

@@ -8,7 +8,6 @@ namespace WELLEVIO
 	/// </summary>
 	public class RocketPlayer : Player
 	{
-		public float baseHeight;
 		public RocketView rocketView;
 		
 		/// <summary>

@@ -157,7 +157,7 @@ namespace WELLEVIO
         /// Legs fold in reverse order, lower then upper; the callback runs once, only when the
         /// right upper leg is done.
         /// </summary>
-        public void CloseLandingGear(Action callback)
+        public void CloseLandingGear(Action callback = null)
         {
             leftLegUpper.SetScale(1);
             leftLegLower.SetScale(1);

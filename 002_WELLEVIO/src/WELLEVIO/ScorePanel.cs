@@ -129,7 +129,7 @@ namespace WELLEVIO
             crystals.AddChild(crystalIcon);
 
             crystalLabel = new Text("0",
-                new TextStyle(assets.GetSpriteFont("PJMasks-Regular"), Color.White)
+                new TextStyle(assets.GetSpriteFont("MidaRo-Regular"), Color.White)
             );
             crystalLabel.SetPosition(220, 44);
             crystalLabel.SetAnchor(0.5f, 0);
@@ -180,14 +180,14 @@ namespace WELLEVIO
             AddChild(score);
 
             scoreLabel = new Text("0",
-                new TextStyle(assets.GetSpriteFont("PJMasks-Regular"), Color.White)
+                new TextStyle(assets.GetSpriteFont("MidaRo-Regular"), Color.White)
             );
             scoreLabel.SetPosition(0, -60);
             scoreLabel.SetAnchor(0.5f, 0);
             score.AddChild(scoreLabel);
 
             highScoreLabel = new Text("0",
-                new TextStyle(assets.GetSpriteFont("PJMasks-Small"), Color.White)
+                new TextStyle(assets.GetSpriteFont("MidaRo-Small"), Color.White)
             );
             highScoreLabel.SetPosition(0, 14);
             highScoreLabel.SetAnchor(0.5f, 0);

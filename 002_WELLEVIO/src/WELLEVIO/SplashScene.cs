@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using WELLEVIO.Core;
-using WELLEVIO.Scenes;
 using WELLEVIO.Particles;
 
 namespace WELLEVIO
@@ -374,7 +373,7 @@ namespace WELLEVIO
             {
                 if (Game.Instance.Common.save.playVo)
                 {
-                    Audio.PlayVO("vo_en_pjmasks_00");
+                    Audio.PlayVO("vo_en_midaro_00");
 
                     Utils.Delay(2f, () =>
                     {

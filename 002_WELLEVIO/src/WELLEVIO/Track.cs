@@ -431,7 +431,7 @@ namespace WELLEVIO
                     case "theme_crystal":
                         decorations = new string[] { "moon_crystals_01", "moon_crystals_02", "moon_crystals_03", "moon_crystals_04" };
                     break;
-                    case "theme_luna":
+                    case "theme_lunar":
                         decorations = new string[] { "moon_crystal_ceiling_01", "moon_crystal_ceiling_02", "moon_crystal_ceiling_03", "moon_crystal_ceiling_04" };
                     break;
                 }

@@ -4,7 +4,7 @@ namespace WELLEVIO
     using System.Collections.Generic;
     using System.Linq.Expressions;
     using Microsoft.Xna.Framework;
-    using Spine;
+    using global::Spine;
 
     /// <summary>
     /// Base villain view: a Spine skeleton plus an exclamation mark and a pulsing target icon; the

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using WELLEVIO.Core;
-using WELLEVIO.Scripting;
 
 namespace WELLEVIO
 {

@@ -49,6 +49,7 @@ namespace WELLEVIO.Core
             public Signal restart = new Signal();
             public Signal pause = new Signal();
         };
+        public new SceneSignalsObject Signals { get { return (SceneSignalsObject)base.Signals; } protected set { base.Signals = value; } }
 
         private int _buttonLayerIndex = 0;
         protected int ButtonLayerIndex

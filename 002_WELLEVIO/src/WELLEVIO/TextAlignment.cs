@@ -1,0 +1,8 @@
+namespace WELLEVIO
+{
+    public enum TextAlignment
+    {
+        Left,
+        Center
+    }
+}
