@@ -21,6 +21,7 @@ class PanelComponent : Template
     public override void Start()
     {
         cutsceneTextGO = GOList.FindGameObjectName("cutscene");
+        // The lists are static and outlive the scene: each scene's panels start afresh.
         allPanelSize.Clear(); allPanelSizeLerp.Clear(); allPanelSizeTarget.Clear();
 
         allPanelSize.Add(new Vector4(0.0f, 1.0f, 0.0f, 1.0f)); // Game render
@@ -100,6 +101,10 @@ class PanelComponent : Template
         }
     }
 
+    /// <summary>
+    /// Static, as MainMenuYL calls it from its Start, which may run before this component's Start
+    /// or in a scene without one; while no panel is set up the call does nothing.
+    /// </summary>
     public static void SetPanelTarget(int id, Vector4 target)
     {
         if (id < allPanelSizeTarget.Count)

@@ -11,22 +11,32 @@ public class EnemyTests
     }
 
     [Fact]
-    public void EnemyWalksItsPatrolNodesThenSeesThePlayerHuntsAndKicks()
+    public void EnemyWalksItsPatrolNodesAroundABlockedCellThenSeesThePlayerHuntsAndKicks()
     {
         Level.Node(0, 0, -4);
-        Level.Node(1, 4, -4);
+        Level.Node(1, 4, 0);
+        // On the straight way between the nodes: the grid's path goes around it.
+        uint rock = Engine.CreateEntity("Rock", Engine.None, new Vector3(2, -2, 0));
+        Engine.Get(rock).Radius = 1.2f;
+        Engine.Get(rock).Obstacle = true;
         Level.MovePlayer(-8, 8);
         var enemy = Level.Enemy<Component_Enemy>(0, -4);
         Engine.StartAll();
 
-        Assert.True(Level.Run(() => enemy.GetCurrentState() == eEnemyState.Idle));
+        float closest = float.MaxValue;
+        Assert.True(Level.Run(() =>
+        {
+            closest = System.Math.Min(closest, Vector3.GetDistance(Level.At(enemy), new Vector3(2, -2, 0)));
+            return enemy.GetCurrentState() == eEnemyState.Idle;
+        }));
         Assert.Equal(4f, Level.At(enemy).x, 1);
+        Assert.True(closest > 1.2f);
         Assert.True(Level.Run(() => enemy.GetCurrentState() == eEnemyState.Patrol));
         Assert.True(Level.Run(() => enemy.GetCurrentState() == eEnemyState.Idle));
         Assert.Equal(0f, Level.At(enemy).x, 1);
 
-        // Standing in the way of its next walk east.
-        Level.MovePlayer(8, -4);
+        // Standing in the way of its next walk north-east.
+        Level.MovePlayer(7, 3);
         Assert.True(Level.Run(() => enemy.GetCurrentState() == eEnemyState.HuntPlayer));
         Assert.True(Level.Run(() => Level.PC.Health < 100));
         Assert.Equal(60f, Level.PC.Health);
@@ -143,27 +153,5 @@ public class EnemyTests
         Engine.Frames(190);
         Assert.False(enemy.dialogue.dialogueOn);
         Assert.Equal(0, manager.mDialogueCount);
-    }
-
-    [Fact]
-    public void EnemyPathGoesAroundABlockedCellOfTheGrid()
-    {
-        Level.Node(0, -4, 3);
-        Level.Node(1, 4, 3);
-        uint rock = Engine.CreateEntity("Rock", Engine.None, new Vector3(0, 3, 0));
-        Engine.Get(rock).Radius = 1.2f;
-        Engine.Get(rock).Obstacle = true;
-        Level.MovePlayer(-8, 8);
-        var enemy = Level.Enemy<Component_Enemy>(-4, 3);
-        Engine.StartAll();
-
-        float closest = float.MaxValue;
-        Assert.True(Level.Run(() =>
-        {
-            closest = System.Math.Min(closest, Vector3.GetDistance(Level.At(enemy), new Vector3(0, 3, 0)));
-            return enemy.GetCurrentState() == eEnemyState.Idle;
-        }));
-        Assert.Equal(4f, Level.At(enemy).x, 1);
-        Assert.True(closest > 1.2f);
     }
 }

@@ -12,56 +12,35 @@ public class HudTests
     {
         Level.Build();
         Engine.Prefabs["SpiderTransitionEnd"] = id => Engine.AddComponent<SpiderTransitionEnd>(id);
-        Engine.Prefabs["Instances/Confirmation"] = root =>
-        {
-            Engine.AddComponent<Menu_AYSAnimationYL>(root);
-            Engine.AddComponent<ButtonComponent>(Engine.CreateEntity("Confirm Yes", root));
-            Engine.AddComponent<ButtonComponent>(Engine.CreateEntity("Confirm No", root));
-        };
-    }
-
-    static Entity Named(string name) { return Engine.Entities.Values.Single(e => e.Name == name); }
-
-    /// <summary>Hovers the button long enough for it to take clicks, then clicks it.</summary>
-    static void Click(Entity button)
-    {
-        Engine.Hovered = button.Id;
-        Engine.Frames(20);
-        Level.Tap(Input.KeyCode.MOUSE_LEFT);
-    }
-
-    static void Ui<T>(params string[] names) where T : Template
-    {
-        foreach (string name in names)
-            Engine.AddComponent<T>(Engine.CreateEntity(name));
+        Level.ConfirmationPrefab();
     }
 
     [Fact]
     public void HudShowsHealthAndTheTransformIconFollowsTheForm()
     {
-        Ui<EmptyComponent>("TransformHud", "mission", "panelBottom", "panelTop", "grab", "burn", "mouse", "healthFull", "HealthBarPlaceHolder",
+        Level.Ui<EmptyComponent>("TransformHud", "mission", "panelBottom", "panelTop", "grab", "burn", "mouse", "healthFull", "HealthBarPlaceHolder",
             "health", "propEat", "propGrab", "propThrow", "propTransform", "BlankScreen", "GameUI_ToolTip", "Transform_HealthBurn",
             "IconAntiCW", "IconCW", "IconCentre", "ActiveAura", "SkillRing", "IconEffect", "TransHUD_HotKey");
-        Ui<UIComponent>("controls", "attack");
+        Level.Ui<UIComponent>("controls", "attack");
         Engine.AddComponent<GameUI>(Engine.CreateEntity("HUD"));
         Engine.AddComponent<TransformUIComponent>(Engine.CreateEntity("TransformUI"));
         Engine.StartAll();
 
         Engine.Frame();
-        Assert.Equal(0.43137255f, Named("TransHUD_HotKey").Widget(0).Alpha);
+        Assert.Equal(0.43137255f, Level.Named("TransHUD_HotKey").Widget(0).Alpha);
         Level.PC.TakeDamage(40f, Vector2.ZERO);
         Engine.Frame();
         // 60 health of 100: the bar's cutoff runs from 0.95 empty to 0.05 full.
-        Assert.Equal(0.41f, Named("HealthBarPlaceHolder").Widget(3).Cutoff, 2);
+        Assert.Equal(0.41f, Level.Named("HealthBarPlaceHolder").Widget(3).Cutoff, 2);
         Engine.Frames(180);
         // The intro's wipe ran out, and the form's cooldown is over: the transform icon is ready.
-        Assert.Equal(-1f, Named("SpiderTransitionEnd").Widget(0).Uniforms["cut"]);
-        Assert.Equal(1f, Named("TransHUD_HotKey").Widget(0).Alpha);
+        Assert.Equal(-1f, Level.Named("SpiderTransitionEnd").Widget(0).Uniforms["cut"]);
+        Assert.Equal(1f, Level.Named("TransHUD_HotKey").Widget(0).Alpha);
 
         Level.ToNightmare();
         Engine.Frames(60);
-        Assert.Equal(0.78431374f, Named("ActiveAura").Widget(0).Color.w);
-        Assert.True(Named("Transform_HealthBurn").Widget(0).Cutoff > 0);
+        Assert.Equal(0.78431374f, Level.Named("ActiveAura").Widget(0).Color.w);
+        Assert.True(Level.Named("Transform_HealthBurn").Widget(0).Cutoff > 0);
     }
 
     [Fact]
@@ -89,7 +68,7 @@ public class HudTests
         Engine.AddComponent<CameraControllerComponent>(Level.Player);
         Engine.StartAll();
         Level.Tap(Input.KeyCode.Escape);
-        Assert.True(Named("Pause Menu").Active);
+        Assert.True(Level.Named("Pause Menu").Active);
         Assert.Equal(0f, Engine.TimeScale);
         Vector3 at = Engine.Get(Level.Player).Position;
         Engine.Press(Input.KeyCode.D);
@@ -97,14 +76,14 @@ public class HudTests
         Engine.Release(Input.KeyCode.D);
         Assert.Equal(at, Engine.Get(Level.Player).Position);
 
-        Click(Engine.Entities.Values.Single(e => e.Widget(0).Text == "HOW TO PLAY"));
-        Assert.True(Named("HowToPlay").Active);
-        Assert.False(Named("Pause Menu").Active);
+        Level.Click(Engine.Entities.Values.Single(e => e.Widget(0).Text == "HOW TO PLAY").Id);
+        Assert.True(Level.Named("HowToPlay").Active);
+        Assert.False(Level.Named("Pause Menu").Active);
         Level.Tap(Input.KeyCode.Escape);
-        Assert.True(Named("Pause Menu").Active);
+        Assert.True(Level.Named("Pause Menu").Active);
 
-        Click(Engine.Entities.Values.Single(e => e.Widget(0).Text == "EXIT TO MENU"));
-        Click(Named("Confirm Yes"));
+        Level.Click(Engine.Entities.Values.Single(e => e.Widget(0).Text == "EXIT TO MENU").Id);
+        Level.Click(Level.Named("Confirm Yes").Id);
         Assert.Equal(Engine.MainMenuMap, Engine.CurrentMap);
         Assert.Equal(1f, (float)CameraControllerComponent.timeScale);
     }
@@ -123,15 +102,15 @@ public class HudTests
     [Fact]
     public void ClawTransitionPlaysOnKey0AndEndsInBlack()
     {
-        Ui<EmptyComponent>("Claw01", "Claw02", "BlackOut");
+        Level.Ui<EmptyComponent>("Claw01", "Claw02", "BlackOut");
         Engine.AddComponent<ClawTransition>(Engine.CreateEntity("Claws"));
         Engine.StartAll();
 
         Level.Tap(Input.KeyCode.KEY0);
         Engine.Frames(200);
-        Assert.True(Named("Claw01").Widget(0).Cutoff > 0.9f);
-        Assert.True(Named("Claw02").Widget(0).Cutoff > 0.9f);
-        Vector4 black = Named("BlackOut").Widget(0).Color;
+        Assert.True(Level.Named("Claw01").Widget(0).Cutoff > 0.9f);
+        Assert.True(Level.Named("Claw02").Widget(0).Cutoff > 0.9f);
+        Vector4 black = Level.Named("BlackOut").Widget(0).Color;
         Assert.Equal((0f, 0f, 0f), (black.x, black.y, black.z));
         Assert.Equal(1f, black.w, 3);
     }

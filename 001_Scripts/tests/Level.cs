@@ -4,8 +4,9 @@ using EngineHost;
 using Xunit;
 
 /// <summary>
-/// A level as the engine loads one, for the enemy, light and prop tests: managers, a pathfinding grid, the player and
-/// the prefabs the level's scripts spawn. Each test adds its enemies, nodes, lights and props, then calls Start.
+/// A level as the engine loads one, for the tests: managers, a pathfinding grid, the player and the prefabs the level's
+/// scripts spawn. Each test adds its enemies, nodes, lights and props, then calls Start. Also the builders and input
+/// helpers the tests share.
 /// </summary>
 static class Level
 {
@@ -13,6 +14,12 @@ static class Level
     public static PlayerControllerComponent PC;
 
     public static void Build()
+    {
+        Build<PlayerControllerComponent>();
+    }
+
+    /// <summary>The level with the given player script (the tutorial's player derives from the controller).</summary>
+    public static void Build<TPlayer>() where TPlayer : PlayerControllerComponent
     {
         Engine.Reset();
         Engine.Prefabs["Instances/Pause Menu"] = Engine.Prefabs["Instances/Lose Screen"] = Engine.Prefabs["Instances/Win Screen"] = id => { };
@@ -43,7 +50,7 @@ static class Level
 
         Player = Engine.CreateEntity("Player");
         Body(Player, 0.4f, 10, Physics.CollisionLayer.PLAYER);
-        PC = Engine.AddComponent<PlayerControllerComponent>(Player);
+        PC = Engine.AddComponent<TPlayer>(Player);
         Engine.AddComponent<AnimatorAccessComponent>(Engine.CreateEntity("Player Mesh", Player));
         Engine.CreateEntity("Arrow", Player);
         GameUI.active = true;
@@ -108,6 +115,51 @@ static class Level
     public static bool Anim(Component_Enemy enemy, string value)
     {
         return Engine.Get(enemy.mChildAnimator.goId).AnimatorValues.TryGetValue(value, out bool v) && v;
+    }
+
+    /// <summary>Script components of type T on new entities with these names (widgets the scene data holds).</summary>
+    public static void Ui<T>(params string[] names) where T : Template
+    {
+        foreach (string name in names)
+            Engine.AddComponent<T>(Engine.CreateEntity(name));
+    }
+
+    public static Entity Named(string name)
+    {
+        return Engine.Entities.Values.Single(e => e.Name == name);
+    }
+
+    /// <summary>The transition screen the scripts spawn before a map load: its widgets, then its script.</summary>
+    public static void TransitionPrefab()
+    {
+        Engine.Prefabs["SpiderTransitionScreen"] = root =>
+        {
+            foreach (string part in new[] { "SpiderTransition1", "SpiderTransition2", "SpiderTransition3", "SpiderTransitionAni" })
+                Engine.AddComponent<EmptyComponent>(Engine.CreateEntity(part, root));
+            Engine.AddComponent<SpiderTransition>(root);
+        };
+    }
+
+    /// <summary>The yes/no dialog the menus spawn before quitting or leaving a level.</summary>
+    public static void ConfirmationPrefab()
+    {
+        Engine.Prefabs["Instances/Confirmation"] = root =>
+        {
+            Engine.AddComponent<Menu_AYSAnimationYL>(root);
+            Engine.AddComponent<EmptyComponent>(Engine.CreateEntity("Confirm Text", root));
+            Engine.AddComponent<EmptyComponent>(Engine.CreateEntity("Confirm Descript", root));
+            Engine.AddComponent<ButtonComponent>(Engine.CreateEntity("Confirm Yes", root));
+            Engine.AddComponent<ButtonComponent>(Engine.CreateEntity("Confirm No", root));
+        };
+    }
+
+    /// <summary>Hovers the button long enough for it to take clicks, then clicks it.</summary>
+    public static void Click(uint button)
+    {
+        Engine.Hovered = button;
+        Engine.Frames(20);
+        Tap(Input.KeyCode.MOUSE_LEFT);
+        Engine.Hovered = Engine.None;
     }
 
     public static void Tap(Input.KeyCode key)

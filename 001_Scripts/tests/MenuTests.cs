@@ -14,20 +14,8 @@ public class MenuTests
     {
         Engine.Reset();
         Engine.Maps.AddRange(maps);
-        Engine.Prefabs["SpiderTransitionScreen"] = root =>
-        {
-            foreach (string part in new[] { "SpiderTransition1", "SpiderTransition2", "SpiderTransition3", "SpiderTransitionAni" })
-                Engine.AddComponent<EmptyComponent>(Engine.CreateEntity(part, root));
-            Engine.AddComponent<SpiderTransition>(root);
-        };
-        Engine.Prefabs["Instances/Confirmation"] = root =>
-        {
-            Engine.AddComponent<Menu_AYSAnimationYL>(root);
-            Engine.AddComponent<EmptyComponent>(Engine.CreateEntity("Confirm Text", root));
-            Engine.AddComponent<EmptyComponent>(Engine.CreateEntity("Confirm Descript", root));
-            Engine.AddComponent<ButtonComponent>(Engine.CreateEntity("Confirm Yes", root));
-            Engine.AddComponent<ButtonComponent>(Engine.CreateEntity("Confirm No", root));
-        };
+        Level.TransitionPrefab();
+        Level.ConfirmationPrefab();
         Engine.Scenes[Engine.MainMenuMap] = MenuScene;
         CollectibleManager.mAllCollectibles.Clear();
     }
@@ -35,17 +23,15 @@ public class MenuTests
     /// <summary>The menu map of the new menu: the panels, their widgets and buttons, and the camera points.</summary>
     static void MenuScene()
     {
-        foreach (string name in new[] { "Options_VolumeString", "EscToolTip", "mouse", "MT", "MTClick", "MTBlank", "MMTitle", "ControlTitle",
+        Level.Ui<EmptyComponent>("Options_VolumeString", "EscToolTip", "mouse", "MT", "MTClick", "MTBlank", "MMTitle", "ControlTitle",
             "Control_HTP", "OptionsTitle", "MasterVolumeTitle", "LevelSelectTitle", "CreditsTitle", "CreditsLogo",
-            "Article01", "Article02", "Article03", "Article05", "Article06", "Article07", "Article08" })
-            Engine.AddComponent<EmptyComponent>(Engine.CreateEntity(name));
+            "Article01", "Article02", "Article03", "Article05", "Article06", "Article07", "Article08");
         for (int i = 0; i < 6; ++i)
             Engine.AddComponent<EmptyComponent>(Engine.CreateEntity("MM_P" + i, Engine.None, new Vector3(3 * (i % 3), -3 * (i / 3), 0)));
-        foreach (string name in new[] { "MM_StartButton", "MM_OptionsButton", "MM_ControlsButton", "MM_CreditsButton", "MM_ExitButton",
+        Level.Ui<ButtonComponent>("MM_StartButton", "MM_OptionsButton", "MM_ControlsButton", "MM_CreditsButton", "MM_ExitButton",
             "Control_BackButton", "Options_BackButton", "Options_PlusVolumeButton", "Options_MinusVolumeButton", "LevelSelect_BackButton",
             "LevelSelect_Intro", "LevelSelect_PeerlessWhispers", "LevelSelect_FadedScreams", "LevelSelect_LockdownAnguish",
-            "LevelSelect_Outro", "LevelSelect_Foreshadows", "Credits_BackButton" })
-            Engine.AddComponent<ButtonComponent>(Engine.CreateEntity(name));
+            "LevelSelect_Outro", "LevelSelect_Foreshadows", "Credits_BackButton");
         Engine.AddComponent<Menu_TitleAnimationYL>(Engine.CreateEntity("Title"));
         Engine.AddComponent<Menu_MMAnimationYL>(Engine.CreateEntity("Main"));
         Engine.AddComponent<Menu_ControlsAnimationYL>(Engine.CreateEntity("Controls"));
@@ -55,18 +41,7 @@ public class MenuTests
         Engine.AddComponent<MainMenuYL>(Engine.CreateEntity("MainMenu"));
     }
 
-    static uint Named(string name) { return GOList.FindGameObjectName(name).goId; }
-
-    /// <summary>Hovers the button long enough for it to take clicks, then clicks it.</summary>
-    static void Click(string button) { Click(Named(button)); }
-
-    static void Click(uint button)
-    {
-        Engine.Hovered = button;
-        Engine.Frames(20);
-        Level.Tap(Input.KeyCode.MOUSE_LEFT);
-        Engine.Hovered = Engine.None;
-    }
+    static void Click(string button) { Level.Click(Level.Named(button).Id); }
 
     static AudioEvent Music(string name) { return Engine.AudioEvents.Values.Single(e => e.Name == name); }
 
@@ -102,9 +77,9 @@ public class MenuTests
         Engine.LoadMap(Engine.MainMenuMap);
         Engine.Frames(60);
         Level.Tap(Input.KeyCode.Escape);
-        Assert.False(Engine.Get(Named("Title")).Active);
+        Assert.False(Level.Named("Title").Active);
         Click("Confirm No");
-        Assert.True(Engine.Get(Named("Title")).Active);
+        Assert.True(Level.Named("Title").Active);
         Assert.False(Engine.QuitRequested);
 
         Level.Tap(Input.KeyCode.Escape);
@@ -120,12 +95,12 @@ public class MenuTests
         Click("MM_ControlsButton");
         Engine.Frames(120);
         // Everything moves so the controls panel, placed at (-3,-3), sits at the origin.
-        Assert.Equal(0f, Engine.Get(Named("Controls")).Position.x, 1);
-        Assert.Equal(0f, Engine.Get(Named("Controls")).Position.y, 1);
+        Assert.Equal(0f, Level.Named("Controls").Position.x, 1);
+        Assert.Equal(0f, Level.Named("Controls").Position.y, 1);
 
         Level.Tap(Input.KeyCode.Escape);
         Engine.Frames(120);
-        Assert.Equal(0f, Engine.Get(Named("Main")).Position.y, 1);
+        Assert.Equal(0f, Level.Named("Main").Position.y, 1);
     }
 
     [Fact]
@@ -137,7 +112,7 @@ public class MenuTests
         Assert.Equal(1f, Music("/MenuMusic").Params["Credits"]);
         Engine.Frames(60);
         // The title starts below the screen and scrolls up a tenth of a unit a second.
-        Assert.InRange(Engine.Get(Named("CreditsTitle")).Position.y, -1.1f, -0.9f);
+        Assert.InRange(Level.Named("CreditsTitle").Position.y, -1.1f, -0.9f);
 
         Click("Credits_BackButton");
         Assert.Equal(0f, Music("/MenuMusic").Params["Credits"]);
@@ -151,9 +126,8 @@ public class MenuTests
         Engine.Get(item).Radius = 0.5f;
         Engine.Get(item).IsTrigger = true;
         Engine.AddComponent<CollectibleItem>(item).collectibleID = 0;
-        foreach (string name in new[] { "text", "image", "main", "access" })
-            Engine.AddComponent<EmptyComponent>(Engine.CreateEntity(name));
-        Engine.AddComponent<ButtonComponent>(Engine.CreateEntity("back"));
+        Level.Ui<EmptyComponent>("text", "image", "main", "access");
+        Level.Ui<ButtonComponent>("back");
         Engine.AddComponent<CollectibleUI>(Engine.CreateEntity("Collectibles"));
         Engine.StartAll();
         Engine.Press(Input.KeyCode.D);
@@ -161,15 +135,15 @@ public class MenuTests
         Assert.Null(Engine.Get(item));
         Assert.Equal(new[] { 0 }, CollectibleManager.mAllCollectibles);
         // The level's collectible list shows its notice and names the find on its first entry.
-        Assert.True(Engine.Get(Named("access")).Active);
+        Assert.True(Level.Named("access").Active);
         Assert.Contains(Engine.Entities.Values, e => e.Widget(0).Text == "Collectible Found 0");
 
         // The article of item 0 burns in on the title; the others stay at the start cutoff.
         Engine.Scenes[Engine.MainMenuMap] = MenuScene;
         Engine.LoadMap(Engine.MainMenuMap);
         Engine.Frames(120);
-        Assert.True((float)Engine.Get(Named("Article01")).Material(0).Uniforms["cutoff"] > 0.2f);
-        Assert.Equal(0.16f, Engine.Get(Named("Article02")).Material(0).Uniforms["cutoff"]);
+        Assert.True((float)Level.Named("Article01").Material(0).Uniforms["cutoff"] > 0.2f);
+        Assert.Equal(0.16f, Level.Named("Article02").Material(0).Uniforms["cutoff"]);
     }
 
     [Fact]
@@ -178,23 +152,21 @@ public class MenuTests
         Engine.SceneNames.AddRange(maps.Select(m => m + " scene"));
         Engine.Prefabs["Instances/Menu Button"] = id => Engine.AddComponent<ButtonComponent>(id);
         Engine.Prefabs["blood"] = id => Engine.AddComponent<UIParticleComponent>(id);
-        foreach (string name in new[] { "Volume Value", "Title Image", "mouse", "Menu", "Level Select", "Credits", "Options", "Click Start",
-            "panelBottom", "panelTop", "HowToPlay" })
-            Engine.AddComponent<EmptyComponent>(Engine.CreateEntity(name));
-        foreach (string name in new[] { "Level Select Button", "Credits Button", "Options Button", "Exit Button", "How To Play Button" })
-            Engine.AddComponent<ButtonComponent>(Engine.CreateEntity(name));
+        Level.Ui<EmptyComponent>("Volume Value", "Title Image", "mouse", "Menu", "Level Select", "Credits", "Options", "Click Start",
+            "panelBottom", "panelTop", "HowToPlay");
+        Level.Ui<ButtonComponent>("Level Select Button", "Credits Button", "Options Button", "Exit Button", "How To Play Button");
         Engine.AddComponent<MainMenu>(Engine.CreateEntity("MainMenu"));
         Engine.StartAll();
-        Assert.False(Engine.Get(Named("Menu")).Active);
+        Assert.False(Level.Named("Menu").Active);
 
         Engine.Frames(30);
         Level.Tap(Input.KeyCode.Space);
-        Assert.True(Engine.Get(Named("Menu")).Active);
+        Assert.True(Level.Named("Menu").Active);
         Click("Level Select Button");
-        Assert.True(Engine.Get(Named("Level Select")).Active);
+        Assert.True(Level.Named("Level Select").Active);
 
         uint level3 = Engine.Entities.Values.Single(e => e.Widgets.TryGetValue(1, out Widget w) && w.Text == "Level 3 scene").Id;
-        Click(level3);
+        Level.Click(level3);
         Engine.Frames(160);
         Assert.Equal("Level 3", Engine.CurrentMap);
     }

@@ -7,49 +7,12 @@ using Xunit;
 /// </summary>
 public class PlayerControllerTests
 {
-    uint player, mesh;
-    PlayerControllerComponent pc;
-
     public PlayerControllerTests()
     {
-        Engine.Reset();
-        // Prefab contents the level's scripts spawn.
-        Engine.Prefabs["Instances/Pause Menu"] = Engine.Prefabs["Instances/Lose Screen"] = Engine.Prefabs["Instances/Win Screen"] = id => { };
-        Engine.Prefabs["Instances/Menu Button"] = id => Engine.AddComponent<ButtonComponent>(id);
-        Engine.Prefabs["Instances/HowToPlay"] = id => Engine.AddComponent<ButtonComponent>(Engine.CreateEntity("HowToExit", id));
-        Engine.Prefabs["Instances/Pincer"] = Engine.Prefabs["Instances/Boom Particle"] = id => { };
-        Engine.Prefabs["Instances/Claw"] = id =>
-        {
-            Template claw = Engine.AddComponent(id, "Projectile");
-            claw.GetType().GetField("attackTime").SetValue(claw, 0.2f);
-        };
-        uint level = Engine.CreateEntity("Level");
-        Engine.AddComponent<MapComponent>(level);
-        Engine.AddComponent<Enemy_Manager>(level);
-        Engine.AddComponent<Throwable_Manager>(level);
-        player = Engine.CreateEntity("Player");
-        Engine.Get(player).Radius = 0.5f;
-        pc = Engine.AddComponent<PlayerControllerComponent>(player);
-        mesh = Engine.CreateEntity("Player Mesh", player);
-        Engine.AddComponent<AnimatorAccessComponent>(mesh);
-        Engine.CreateEntity("Arrow", player);
-        GameUI.active = true;
+        Level.Build();
+        // No drag, so the velocity read after a frame is the one the controller gave.
+        Engine.Get(Level.Player).Drag = 0;
         Engine.StartAll();
-    }
-
-    void Tap(Input.KeyCode key)
-    {
-        Engine.Press(key);
-        Engine.Frame();
-        Engine.Release(key);
-        Engine.Frame();
-    }
-
-    void ToNightmare()
-    {
-        Tap(Input.KeyCode.SPACE);
-        Engine.Frames(40);
-        Assert.Equal(ePlayerState.Nightmare, PlayerControllerComponent.GetCurrState());
     }
 
     [Fact]
@@ -58,36 +21,36 @@ public class PlayerControllerTests
         Engine.Press(Input.KeyCode.W);
         Engine.Press(Input.KeyCode.D);
         Engine.Frame();
-        Vector2 v = Engine.Get(player).Velocity;
+        Vector2 v = Engine.Get(Level.Player).Velocity;
         Assert.Equal(4f, v.GetMagnitude(), 3);
         Assert.Equal(v.x, v.y, 3);
-        Assert.True(Engine.Get(player).Position.x > 0);
+        Assert.True(Engine.Get(Level.Player).Position.x > 0);
 
         Engine.Release(Input.KeyCode.W);
         Engine.Release(Input.KeyCode.D);
-        ToNightmare();
+        Level.ToNightmare();
         Engine.Press(Input.KeyCode.A);
         Engine.Frame();
-        Assert.Equal(new Vector2(-6f, 0f), Engine.Get(player).Velocity);
+        Assert.Equal(new Vector2(-6f, 0f), Engine.Get(Level.Player).Velocity);
     }
 
     [Fact]
     public void SpaceTransformsToNightmareAfterTheTransformAndLightOrSpaceBringBackShadeWithAClickCooldown()
     {
-        Tap(Input.KeyCode.SPACE);
+        Level.Tap(Input.KeyCode.SPACE);
         Assert.Equal(ePlayerState.TransformingNightmare, PlayerControllerComponent.GetCurrState());
         Engine.Frames(20);
         Assert.Equal(ePlayerState.TransformingNightmare, PlayerControllerComponent.GetCurrState());
         Engine.Frames(20);
-        Assert.True(pc.IsNightmare());
-        Assert.True(Engine.Get(mesh).AnimatorValues["isNightmare"]);
-        float health = pc.Health;
+        Assert.True(Level.PC.IsNightmare());
+        Assert.True(Engine.Get(Engine.FindChild(Level.Player, "Player Mesh")).AnimatorValues["isNightmare"]);
+        float health = Level.PC.Health;
         Engine.Frames(60);
-        Assert.True(pc.Health < health);
+        Assert.True(Level.PC.Health < health);
 
         // Stepping into light ends Nightmare at once, with the strong flash.
         int strong = 0, weak = 0;
-        pc.AssignFlash(() => strong++, () => weak++);
+        Level.PC.AssignFlash(() => strong++, () => weak++);
         PlayerControllerComponent.mInLight = 1;
         Engine.Frames(2);
         Assert.Equal(ePlayerState.Shade, PlayerControllerComponent.GetCurrState());
@@ -95,28 +58,27 @@ public class PlayerControllerTests
         PlayerControllerComponent.mInLight = 0;
 
         // Back in Shade a click transforms only once the cooldown has run.
-        Tap(Input.KeyCode.MOUSE_LEFT);
+        Level.Tap(Input.KeyCode.MOUSE_LEFT);
         Assert.Equal(ePlayerState.Shade, PlayerControllerComponent.GetCurrState());
         Engine.Frames(60);
-        Tap(Input.KeyCode.MOUSE_LEFT);
+        Level.Tap(Input.KeyCode.MOUSE_LEFT);
         Assert.Equal(ePlayerState.TransformingNightmare, PlayerControllerComponent.GetCurrState());
         Engine.Frames(40);
-        Tap(Input.KeyCode.SPACE);
+        Level.Tap(Input.KeyCode.SPACE);
         Assert.Equal(ePlayerState.Shade, PlayerControllerComponent.GetCurrState());
     }
 
     [Fact]
     public void AimedPropIsClawedInHeldInFrontAndThrownTowardTheMouse()
     {
-        uint prop = Engine.CreateEntity("Crate", Engine.None, new Vector3(4, 0, 0));
-        Engine.Get(prop).Radius = 0.5f;
-        var throwable = Engine.AddComponent<Component_Throwable>(prop);
+        var throwable = Level.Crate(4, 0);
+        uint prop = throwable.goId;
         Engine.MouseNDC = new Vector2(1, 0);
-        ToNightmare();
+        Level.ToNightmare();
         Assert.True(PlayerControllerComponent.AimedObject);
         Assert.Equal(prop, PlayerControllerComponent.PropAimed.goId);
 
-        Tap(Input.KeyCode.MOUSE_RIGHT);
+        Level.Tap(Input.KeyCode.MOUSE_RIGHT);
         Assert.True(PlayerControllerComponent.GrabbingObject);
         Engine.Frames(120);
         Assert.False(PlayerControllerComponent.GrabbingObject);
@@ -126,7 +88,7 @@ public class PlayerControllerTests
         Engine.MouseNDC = new Vector2(0, 1);
         Engine.Frame();
         Assert.Equal(1.5f, Engine.Get(prop).Position.y, 3);
-        Tap(Input.KeyCode.MOUSE_RIGHT);
+        Level.Tap(Input.KeyCode.MOUSE_RIGHT);
         Assert.False(PlayerControllerComponent.HoldingObject);
         Assert.True(throwable.mThrown);
         Assert.True(Engine.Get(prop).Velocity.y > 10f);
@@ -135,19 +97,19 @@ public class PlayerControllerTests
     [Fact]
     public void DamagePushesAndPausesRegenHealingCapsAndZeroHealthDiesAndLoses()
     {
-        pc.TakeDamage(40f, new Vector2(-1f, 0f));
-        Assert.Equal(60f, pc.Health);
-        Assert.True(Engine.Get(player).Velocity.x > 0);
+        Level.PC.TakeDamage(40f, new Vector2(-1f, 0f));
+        Assert.Equal(60f, Level.PC.Health);
+        Assert.True(Engine.Get(Level.Player).Velocity.x > 0);
         Engine.Frames(60);
-        Assert.Equal(60f, pc.Health);
+        Assert.Equal(60f, Level.PC.Health);
         Engine.Frames(120);
-        Assert.True(pc.Health > 60f);
+        Assert.True(Level.PC.Health > 60f);
 
-        pc.HealPlayer(100);
-        Assert.Equal(100f, pc.Health);
+        Level.PC.HealPlayer(100);
+        Assert.Equal(100f, Level.PC.Health);
 
-        pc.TakeDamage(60f, Vector2.ZERO);
-        pc.TakeDamage(60f, Vector2.ZERO);
+        Level.PC.TakeDamage(60f, Vector2.ZERO);
+        Level.PC.TakeDamage(60f, Vector2.ZERO);
         Engine.Frame();
         Assert.Equal(ePlayerState.Dead, PlayerControllerComponent.GetCurrState());
         Engine.Press(Input.KeyCode.SPACE);

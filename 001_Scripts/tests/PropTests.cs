@@ -79,12 +79,7 @@ public class PropTests
     {
         Engine.Maps.AddRange(new[] { "Level 1", "Level 2" });
         Engine.CurrentMap = "Level 1";
-        Engine.Prefabs["SpiderTransitionScreen"] = root =>
-        {
-            foreach (string part in new[] { "SpiderTransition1", "SpiderTransition2", "SpiderTransition3", "SpiderTransitionAni" })
-                Engine.AddComponent<EmptyComponent>(Engine.CreateEntity(part, root));
-            Engine.AddComponent<SpiderTransition>(root);
-        };
+        Level.TransitionPrefab();
         uint exit = Engine.CreateEntity("Exit", Engine.None, new Vector3(3, 0, 0));
         Level.Body(exit, 1, 0, Physics.CollisionLayer.DEFAULT);
         Engine.Get(exit).IsTrigger = true;

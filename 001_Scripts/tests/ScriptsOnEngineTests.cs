@@ -43,13 +43,7 @@ public class ScriptsOnEngineTests
         Assert.Equal(new Vector2(1.8f, 0.9f), Engine.Get(title).Widget(0).Scale);
         Assert.Equal(new Vector3(3, -3, 0), Engine.Get(panel).Position);
 
-        // Hover the plus button long enough for it to take clicks, then click once.
-        Engine.Hovered = plus;
-        Engine.Frames(20);
-        Engine.Press(Input.KeyCode.MOUSE_LEFT);
-        Engine.Frame();
-        Engine.Release(Input.KeyCode.MOUSE_LEFT);
-        Engine.Frames(2);
+        Level.Click(plus);
 
         Assert.Equal(6, Audio.CurrentVolume);
         Assert.Equal(0.6f, Engine.Volume, 5);
@@ -66,19 +60,11 @@ public class ScriptsOnEngineTests
             Engine.AddComponent<EmptyComponent>(Engine.CreateEntity("EscToolTip"));
         };
         Engine.Scenes["Level 1"] = () => Engine.AddComponent<EmptyComponent>(Engine.CreateEntity("Floor"));
-        Engine.Prefabs["SpiderTransitionScreen"] = root =>
-        {
-            foreach (string part in new[] { "SpiderTransition1", "SpiderTransition2", "SpiderTransition3", "SpiderTransitionAni" })
-                Engine.AddComponent<EmptyComponent>(Engine.CreateEntity(part, root));
-            Engine.AddComponent<SpiderTransition>(root);
-        };
+        Level.TransitionPrefab();
         Engine.LoadMap("Intro");
 
         // The first Escape only shows the tooltip.
-        Engine.Press(Input.KeyCode.Escape);
-        Engine.Frame();
-        Engine.Release(Input.KeyCode.Escape);
-        Engine.Frame();
+        Level.Tap(Input.KeyCode.Escape);
         Assert.DoesNotContain(Engine.Events, e => e.StartsWith("spawn"));
         Engine.Press(Input.KeyCode.Escape);
         Engine.Frame();

@@ -9,42 +9,15 @@ using Xunit;
 /// </summary>
 public class TutorialTests
 {
-    uint player;
-
-    /// <summary>A scripted level: managers, camera handler, the tutorial player with its camera, and tagged enemies.</summary>
-    void Scene(params string[] enemyTags)
+    /// <summary>A scripted level: the tutorial player with its camera, the camera handler, and tagged enemies.</summary>
+    static void Scene(params string[] enemyTags)
     {
-        Engine.Reset();
-        Engine.Prefabs["Instances/Pause Menu"] = Engine.Prefabs["Instances/Lose Screen"] = Engine.Prefabs["Instances/Win Screen"] = id => { };
-        Engine.Prefabs["Instances/Menu Button"] = id => Engine.AddComponent<ButtonComponent>(id);
-        Engine.Prefabs["Instances/HowToPlay"] = id => Engine.AddComponent<ButtonComponent>(Engine.CreateEntity("HowToExit", id));
-        Engine.Prefabs["Instances/DialogueUI"] = id => Engine.AddComponent<DialogueComponent>(id);
-        Engine.Prefabs["ImpactVFX"] = id => Engine.AddComponent<ImpactVFX>(id);
-        Engine.Prefabs["PickUp"] = id => Engine.AddComponent<PickupItem>(id);
-        Engine.PrefabAssets[0] = "DeathDrop";
-        Engine.Prefabs["DeathDrop"] = id => Engine.AddComponent<Component_EnemyDeathDrop>(id);
-        uint level = Engine.CreateEntity("Level");
-        Engine.AddComponent<MapComponent>(level);
-        Engine.AddComponent<Enemy_Manager>(level);
-        Engine.AddComponent<Throwable_Manager>(level);
-        Engine.AddComponent<DialogueManager>(level);
-        player = Engine.CreateEntity("Player");
-        Level.Body(player, 0.4f, 10, Physics.CollisionLayer.PLAYER);
-        Engine.AddComponent<Scripted_TutorialPlayer>(player);
-        Engine.AddComponent<CameraControllerComponent>(player);
-        Engine.AddComponent<AnimatorAccessComponent>(Engine.CreateEntity("Player Mesh", player));
-        Engine.CreateEntity("Arrow", player);
+        Level.Build<Scripted_TutorialPlayer>();
+        Engine.AddComponent<CameraControllerComponent>(Level.Player);
         Engine.AddComponent<CamHandler>(Engine.CreateEntity("CamHandler"));
         Level.Node(0, -20, 10);
         for (int i = 0; i < enemyTags.Length; ++i)
             Engine.AddComponent<Scripted_EnemyTag>(Level.Enemy<Component_Enemy>(-20 + 8 * i, 10).goId).mScriptedTag = enemyTags[i];
-        GameUI.active = true;
-    }
-
-    static void Ui(params string[] names)
-    {
-        foreach (string name in names)
-            Engine.AddComponent<EmptyComponent>(Engine.CreateEntity(name));
     }
 
     static uint Trigger(string tag, float x)
@@ -65,15 +38,13 @@ public class TutorialTests
         return lamp;
     }
 
-    static bool Shown(string name) { return Engine.Entities.Values.Single(e => e.Name == name).Active; }
-
     [Fact]
     public void TutorialStepsLockThePlayerThenLetItWalkThroughItsTriggerIntoTheLightSettingMoirai()
     {
         Scene("FirstDeadWorker", "RunawayWorker", "TopAggroWorker", "BottomAggroWorker", "GrandPriest");
         Lamp("light_Lamp_ToBreak");
         Lamp("light_Lamp_ToOn");
-        Ui("Tutorial_Atk", "Tutorial_Move", "Tutorial_LightWarning", "Tutorial_Transform", "Tutorial_Grab", "Tutorial_ChewHold",
+        Level.Ui<EmptyComponent>("Tutorial_Atk", "Tutorial_Move", "Tutorial_LightWarning", "Tutorial_Transform", "Tutorial_Grab", "Tutorial_ChewHold",
             "Tutorial_Throw", "Tutorial_HealthBurn", "Tutorial_Skip");
         uint grabTrigger = Trigger("EnablePlayerGrab", 2);
         Level.Light(5, 0, 1);
@@ -85,11 +56,11 @@ public class TutorialTests
         Engine.PlayDialogue("Dialogue_Tutorial_Start");
         Engine.Press(Input.KeyCode.D);
         Engine.Frames(30);
-        Assert.Equal(0f, Engine.Get(player).Position.x);
-        Assert.False(Shown("Tutorial_Move"));
+        Assert.Equal(0f, Engine.Get(Level.Player).Position.x);
+        Assert.False(Level.Named("Tutorial_Move").Active);
 
         Engine.PlayDialogue("Dialogue_Tutorial_WorkerOne_Move");
-        Assert.True(Shown("Tutorial_Move"));
+        Assert.True(Level.Named("Tutorial_Move").Active);
         Engine.Frames(30);
         Assert.True(Engine.MoiraiValues["CanGrab"]);
         Assert.False(Engine.Get(grabTrigger).Active);
@@ -104,7 +75,7 @@ public class TutorialTests
     public void FinalLevelIntroIsSkippedByHoldingSpaceAndTheFinaleKillsAllButThePriestWhoSpeaks()
     {
         Scene("GrandPriest", "Worker");
-        Ui("Tooltip_Event_Skip");
+        Level.Ui<EmptyComponent>("Tooltip_Event_Skip");
         Trigger("Finale", 2);
         Engine.AddComponent<Component_PatrolNode>(Engine.CreateEntity("Node", Engine.None, new Vector3(-20, 12, 0))).mPathIndex = 13;
         Engine.AddComponent<Scripted_Level3Events>(Engine.CreateEntity("Level3"));
@@ -115,7 +86,7 @@ public class TutorialTests
         Engine.PlayDialogue("Level3_Intro");
         Engine.Press(Input.KeyCode.SPACE);
         Engine.Frames(60);
-        Assert.True(Shown("Tooltip_Event_Skip"));
+        Assert.True(Level.Named("Tooltip_Event_Skip").Active);
         Engine.Frames(70);
         Engine.Release(Input.KeyCode.SPACE);
         Assert.True(Engine.MoiraiValues["SkipIntro"]);

@@ -11,9 +11,8 @@ public class Input
     /// </summary>
     public enum KeyCode
     {
-        A = 65, D = 68, E = 69, F = 70, G = 71, H = 72, I = 73, M = 77, N = 78, O = 79,
-        P = 80, S = 83, T = 84, W = 87, X = 88, Y = 89, Z = 90,
-        KEY_I = I, KEY_M = M, KEY_N = N, KEY_O = O,
+        A = 65, D = 68, E = 69, F = 70, G = 71, H = 72, P = 80, S = 83, T = 84, W = 87, X = 88, Y = 89, Z = 90,
+        KEY_I = 73, KEY_M = 77, KEY_N = 78, KEY_O = 79,
         SPACE = 32, Space = SPACE, KEY_SPACE = SPACE,
         ESCAPE = 256, Escape = ESCAPE, KEY_ESC = ESCAPE,
         KEY_ENTER = 257,

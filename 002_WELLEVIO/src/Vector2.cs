@@ -68,9 +68,7 @@ public struct Vector2
 
     public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
     public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-    public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
     public static Vector2 operator *(Vector2 a, float s) { return new Vector2(a.x * s, a.y * s); }
-    public static Vector2 operator *(float s, Vector2 a) { return new Vector2(a.x * s, a.y * s); }
     public static Vector2 operator /(Vector2 a, float s) { return new Vector2(a.x / s, a.y / s); }
     public static bool operator ==(Vector2 a, Vector2 b) { return a.x == b.x && a.y == b.y; }
     public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }

@@ -78,11 +78,9 @@ namespace EngineHost
         static class Debug
         {
             static void Internal_DebugConsoleLog(IntPtr msg) { Engine.Event("log " + Str(msg)); }
-            static void Internal_DebugRemoveAllLines() { Engine.Lines.Clear(); }
-            static void Internal_DebugAddLine(Vector3 start, Vector3 end, Vector4 colour, float runTime)
-            {
-                Engine.Lines.Add(new DebugLine { Start = start, End = end, Colour = colour, TimeLeft = runTime });
-            }
+            // there is no renderer to draw debug lines on
+            static void Internal_DebugRemoveAllLines() { }
+            static void Internal_DebugAddLine(Vector3 start, Vector3 end, Vector4 colour, float runTime) { }
         }
 
         static class GameObject

@@ -73,9 +73,6 @@ namespace EngineHost
             registered = true;
         }
 
-        /// <summary>Count of registered calls.</summary>
-        public static int Count { get { return kept.Count; } }
-
         // Mono passes strings, arrays and other objects as pointers; everything else crosses as it is.
         static Type Native(Type t)
         {
