@@ -335,10 +335,11 @@ static class Program
         Xnb(asset, new[] { "MonoGame.Extended.BitmapFonts.BitmapFontReader, WELLEVIO" }, w => w.Write(fnt.ToString()));
     }
 
-    // Silent sound: WAVEFORMATEX (PCM, mono, 22050 Hz, 16 bit), a quarter second of zero samples, loop, duration.
+    // Silent sound: WAVEFORMATEX (PCM, mono, 22050 Hz, 16 bit), 20 ms of zero samples, loop, duration. Kept short so
+    // that sounds fired while the game runs faster than real time (the tests) end before they pile up.
     static void Sound(string asset)
     {
-        const int rate = 22050, samples = rate / 4;
+        const int rate = 22050, samples = rate / 50;
         Xnb(asset, new[] { Reader + "SoundEffectReader" }, w =>
         {
             w.Write(18);
@@ -347,7 +348,7 @@ static class Program
             w.Write(new byte[samples * 2]);
             w.Write(0);
             w.Write(samples);
-            w.Write(250);
+            w.Write(20);
         });
     }
 

@@ -99,11 +99,14 @@ namespace WELLEVIO
 		public BaseScene ShowSettingsScene(bool swap = false)
 		{
 			SettingsScene scene = new SettingsScene();
+			// Back as the scene below has it, given back when the overlay closes.
+			Action back = Game.Instance.BackAction;
 			scene.Signals.next.Add((sender, e) =>
 			{
 				AgeGateScene ageGate = (AgeGateScene) ShowAgeGateScene(true);
 				ageGate.Signals.previous.Add((_sender, _e) =>
 				{
+					Game.Instance.BackAction = back;
 					ShowSettingsScene(true);
 				});
 			});
@@ -113,7 +116,7 @@ namespace WELLEVIO
 				// current scene. The Swap paths replace that layer instead of stacking another
 				// one.
 				Game.Instance.Scene.RemoveScene(1);
-				Game.Instance.BackAction = null;
+				Game.Instance.BackAction = back;
 			});
 			if (swap)
 			{
@@ -158,6 +161,16 @@ namespace WELLEVIO
 					gameScene.Resume();
 				}
 				Game.Instance.Scene.RemoveScene(1);
+				// Back pauses again, as after Back's own resume below (else it would still resume
+				// and remove the game scene itself).
+				Game.Instance.BackAction = delegate ()
+				{
+					if (gameScene != null)
+					{
+						gameScene.Pause();
+					}
+					ShowPauseScene(false);
+				};
 			});
 			if (swap)
 			{
@@ -623,10 +636,9 @@ namespace WELLEVIO
 		public BaseScene ShowLootCrateScene()
 		{
 			DelayManager.ClearAll();
-			// Picks one upgrade slot in 0..2 per character, assuming Mathf.RandomInt excludes its
-			// upper bound, as the three-slot pattern suggests. Each character gets its own draw,
-			// and the same array is passed on to the crate and upgrade scenes so they show the
-			// same picks.
+			// Picks one of the four stats (0..3) per character, as Mathf.RandomInt includes its
+			// upper bound. Each character gets its own draw, and the same array is passed on to
+			// the crate and upgrade scenes so they show the same picks.
 			int[] upgrades =
 			{
 				Mathf.RandomInt(0, 3),

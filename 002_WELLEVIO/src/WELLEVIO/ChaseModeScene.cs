@@ -57,7 +57,7 @@ namespace WELLEVIO
 
 			villain = new Villain(player, Game.Instance.Common.level.Villain);
 			villain.player = player;
-			world.AddEntity(villain);
+			world.AddEntity(villain, new Vector3(0f, 0f, 0f), true);
 
 			hud.LifeMeter.Visible = false;
 

@@ -62,7 +62,7 @@ namespace WELLEVIO
 					OnVillainDead();
 				});
 			// The villain starts 820 ahead and can attack from 4500.
-			world.AddEntity(villain, new Vector3(0f, 0f, 820f));
+			world.AddEntity(villain, new Vector3(0f, 0f, 820f), true);
 			villain.AttackRange = 4500f;
 			villain.player = player;
 

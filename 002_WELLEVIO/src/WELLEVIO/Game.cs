@@ -25,6 +25,7 @@ namespace WELLEVIO {
             }
         }
         PreloaderScene preloader;
+        bool backDown;
         protected Game() {
             Utils.TextureCorrection = true;
             showFPS = false;
@@ -424,8 +425,10 @@ namespace WELLEVIO {
         protected override void Update(GameTime gameTime)
         {
             // Back button or Escape prefers the current BackAction; the app is minimised only when
-            // no back handler is set, and the press does nothing if neither is set.
-            if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed || Keyboard.GetState().IsKeyDown(Keys.Escape))
+            // no back handler is set, and the press does nothing if neither is set. Only the frame
+            // the press starts counts, so holding it doesn't pause and resume on alternate frames.
+            bool back = GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed || Keyboard.GetState().IsKeyDown(Keys.Escape);
+            if (back && !backDown)
             {
                 if (BackAction != null)
                 {
@@ -436,6 +439,7 @@ namespace WELLEVIO {
                     MinimizeAction();
                 }
             }
+            backDown = back;
 
             base.Update(gameTime);
 

@@ -164,7 +164,7 @@ namespace WELLEVIO
 			});
 			player.Signals.hit.Add((sender, e) => { HitPlayer(); });
 
-			world.AddEntity(player, new Vector3(0, 0, 0));
+			world.AddEntity(player, new Vector3(0, 0, 0), true);
 
 			gameSignals.playerSteered.Add((sender, e) =>
 			{
@@ -404,15 +404,8 @@ namespace WELLEVIO
 			}
 			lastFrameGamePadState = currentGamePadState;
 
-			// Pause
-			currentKeyboardState = Keyboard.GetState();
-			// Escape likewise triggers pause on key-up after a key-down frame.
-			if (currentKeyboardState.IsKeyUp(Keys.Escape) && lastKeyboardState.IsKeyDown(Keys.Escape))
-			{
-				// Trigger pause
-				hud.OnPauseButtonClick(new object(), new EventArgs());
-			}
-			lastKeyboardState = currentKeyboardState;
+			// Escape pauses through Game.Update's BackAction; a second pause on its release here
+			// would pause again right after Escape resumed.
 		}
 
 		public virtual void UpdateCamera(float deltaTime)

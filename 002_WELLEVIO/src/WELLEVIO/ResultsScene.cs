@@ -614,7 +614,7 @@ namespace WELLEVIO
 
                 // The stamp effect is timed to match its star's pop-in delay. starIndex copies the
                 // loop variable so the callback sees this iteration's value.
-                Utils.Delay(320 + 0.14f + (i * 320), () =>
+                Utils.Delay(0.32f + 0.14f + (i * 0.32f), () =>
                 {
                     if (starIndex > 2) return;
                     AssetManager am = Game.Instance.Assets;

@@ -43,7 +43,7 @@ namespace WELLEVIO
 
 			// Placed at the player's base height but 200 behind on Z, so the tween in Appear
 			// carries it from behind to far ahead.
-			world.AddEntity (lunagirl, new Vector3 (320.0f, p.baseHeight, -200.0f));
+			world.AddEntity (lunagirl, new Vector3 (320.0f, p.baseHeight, -200.0f), true);
 
 			p.rocketView.CloseLandingGear ();
 		}

@@ -153,9 +153,10 @@ namespace WELLEVIO
 
         public override void FightIntro(Action callback)
         {
-            // The callback is never called, so nothing waiting on it goes on.
+            // The callback runs with the run loop, two seconds in.
             Utils.Delay(2f, () => {
                 Spine.State.SetAnimation(0, "run_away", true);
+                callback();
             });
         }
 

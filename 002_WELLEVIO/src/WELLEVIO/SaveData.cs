@@ -86,8 +86,9 @@ namespace WELLEVIO
         {
             var formatter = new BinaryFormatter();
             // FileMode.Create truncates any existing file, so each save replaces the whole
-            // previous one.
-            var stream = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/save_data.bin", FileMode.Create, FileAccess.Write);
+            // previous one. The folder is created where missing (a desktop without one would give
+            // an empty path, so the save would go to "/").
+            var stream = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create) + "/save_data.bin", FileMode.Create, FileAccess.Write);
             formatter.Serialize(stream, this);
             stream.Close();
         }
@@ -97,7 +98,7 @@ namespace WELLEVIO
             IFormatter formatter = new BinaryFormatter();
             formatter.Binder = new SaveDataBinder();
             // FileMode.Open throws when the file is missing, so callers can use Exists first.
-            var stream = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/save_data.bin", FileMode.Open, FileAccess.Read);
+            var stream = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create) + "/save_data.bin", FileMode.Open, FileAccess.Read);
             SaveData data;
             // An empty file loads as a fresh default save rather than failing in Deserialize.
             if (stream.Length > 0)
@@ -116,7 +117,7 @@ namespace WELLEVIO
 
         public static bool Exists()
         {
-            return File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/save_data.bin");
+            return File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create) + "/save_data.bin");
         }
 
         // Only the save data types may be created while reading a save file.

@@ -40,8 +40,8 @@ namespace WELLEVIO
             AddChild(background);
 
             var character = Game.Instance.Common.selectedCharacter;
-            // Order of carousel indices; the character played last comes first so the upgrade
-            // sequence starts on it.
+            // Order of carousel indices; the character just played comes last so the upgrade
+            // sequence ends on it.
             if(character == "catboy")
             {
                 characters = new int[] { 1, 2, 0 };
@@ -301,9 +301,10 @@ namespace WELLEVIO
 
             statsPanel.Visible = true;
             // Shows the first upgrade on the first character; upgradeIndex advances as each
-            // upgrade starts.
-            AnimateStatsPanelIn(upgradeIndex);
-            AnimateUpgrade(upgradeIndex++, () => 
+            // upgrade starts. upgrades is indexed by hero (catboy, owlette, gekko), so the shown
+            // hero's entry of characters picks it.
+            AnimateStatsPanelIn(characters[upgradeIndex]);
+            AnimateUpgrade(characters[upgradeIndex++], () => 
             {
                 NextUpgrade(() => 
                 {
@@ -636,8 +637,8 @@ namespace WELLEVIO
             if(upgradeIndex < upgrades.Length)
             {
                 carousel.Next();
-                AnimateStatsPanelIn(upgradeIndex);
-                AnimateUpgrade(upgradeIndex++, () =>
+                AnimateStatsPanelIn(characters[upgradeIndex]);
+                AnimateUpgrade(characters[upgradeIndex++], () =>
                 {
                     NextUpgrade(callback);
                 });

@@ -58,6 +58,7 @@ namespace WELLEVIO.Core
                 return b.DisplayID.CompareTo(a.DisplayID);
             });
 
+            ButtonState lastButton = mouse.LeftButton;
             mouse = Mouse.GetState();
             touches = TouchPanel.GetState();
             for (int i=0; i<InteractiveList.Count; i++)
@@ -79,20 +80,20 @@ namespace WELLEVIO.Core
                 if (CheckMouse(bounds, mouse.Position))
                 {
                     
-                    // Press only fires on the first frame the button is held over the node.
-                    if (mouse.LeftButton == ButtonState.Pressed && !data.DownLastFrame)
+                    // Press only fires on the frame the button goes down over the node, so a drag
+                    // that comes onto it presses nothing.
+                    if (mouse.LeftButton == ButtonState.Pressed && lastButton == ButtonState.Released && !data.DownLastFrame)
                     {
                         node.MouseDown?.DynamicInvoke(data);
                         data.DownLastFrame = true;
                     }
-                    else if (mouse.LeftButton == ButtonState.Released && !data.DownLastFrame)
+                    else if (mouse.LeftButton == ButtonState.Released && lastButton == ButtonState.Pressed)
                     {
                         node.MouseUp?.DynamicInvoke(data);
-                        data.DownLastFrame = false;
                     }
 
-                    // A release after a press over the node counts as a click. MouseUp above only
-                    // fires while no press is being tracked.
+                    // A release after a press over the node counts as a click. MouseUp above
+                    // fires on any release over the node.
                     if (mouse.LeftButton == ButtonState.Released && data.DownLastFrame)
                     {
                         node.Click?.DynamicInvoke(data);
