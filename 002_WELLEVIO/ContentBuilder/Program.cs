@@ -194,7 +194,7 @@ static class Program
         return (width, y + shelf);
     }
 
-    // TextureAtlas (format agreed in WELLEVIO-TEAM.md): page texture's asset name, region count, then per
+    // TextureAtlas, as the game's TextureAtlasReader reads it: page texture's asset name, region count, then per
     // region its name and rectangle. The page is written as images/pages/NAME.
     static void Atlas(string asset, string[] lines)
     {
@@ -315,7 +315,7 @@ static class Program
         });
     }
 
-    // BitmapFont (format agreed in WELLEVIO-TEAM.md): one string holding the BMFont text descriptor; its page
+    // BitmapFont, as the BitmapFontReader stand-in reads it: one string holding the BMFont text descriptor; its page
     // is written beside it as NAME_0.
     static void BitmapFont(string asset, string file, int size)
     {

@@ -13,37 +13,8 @@ namespace WELLEVIO
 
         public static readonly List<TrackedEvent> Events = new List<TrackedEvent>();
 
-        public static void Track(string name)
-        {
-            Add(name);
-        }
-
-        public static void Track(string name, string key, bool value)
-        {
-            Add(name, key, value);
-        }
-
-        public static void Track(string name, string key, string value)
-        {
-            Add(name, key, value);
-        }
-
-        public static void Track(string name, string key, int value)
-        {
-            Add(name, key, value);
-        }
-
-        public static void Track(string name, string keyA, int valueA, string keyB, string valueB)
-        {
-            Add(name, keyA, valueA, keyB, valueB);
-        }
-
-        public static void Track(string name, string keyA, int valueA, string keyB, string valueB, string keyC, int valueC, string keyD, int valueD, string keyE, int valueE, string keyF, int valueF)
-        {
-            Add(name, keyA, valueA, keyB, valueB, keyC, valueC, keyD, valueD, keyE, valueE, keyF, valueF);
-        }
-
-        private static void Add(string name, params object[] keysAndValues)
+        /// <summary>The event's name, then its parameters as key, value, key, value...</summary>
+        public static void Track(string name, params object[] keysAndValues)
         {
             var e = new TrackedEvent { Name = name };
             for (int i = 0; i < keysAndValues.Length; i += 2)

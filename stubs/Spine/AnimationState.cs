@@ -34,11 +34,6 @@ namespace Spine
         {
             SkeletonData = skeletonData;
         }
-
-        public float GetMix(Animation from, Animation to)
-        {
-            return defaultMix;
-        }
     }
 
     public class TrackEntry
@@ -183,7 +178,7 @@ namespace Spine
             {
                 from.next = null;
                 from.mixingFrom = null;
-                float mix = data.GetMix(from.Animation, entry.Animation);
+                float mix = data.defaultMix;
                 if (mix > 0)
                 {
                     entry.mixingFrom = from;

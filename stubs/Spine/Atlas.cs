@@ -6,13 +6,8 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Spine
 {
-    public interface TextureLoader
-    {
-        void Load(AtlasPage page, string path);
-    }
-
     /// <summary>Loads atlas pages as Texture2D from the PNG files beside the .atlas file.</summary>
-    public class XnaTextureLoader : TextureLoader
+    public class XnaTextureLoader
     {
         readonly GraphicsDevice device;
 
@@ -25,19 +20,14 @@ namespace Spine
         {
             using (FileStream stream = File.OpenRead(path))
             {
-                Texture2D texture = Texture2D.FromStream(device, stream);
-                page.rendererObject = texture;
-                page.width = texture.Width;
-                page.height = texture.Height;
+                page.rendererObject = Texture2D.FromStream(device, stream);
             }
         }
     }
 
     public class AtlasPage
     {
-        public string name;
         public object rendererObject;
-        public int width, height;
     }
 
     public class AtlasRegion
@@ -54,10 +44,9 @@ namespace Spine
     /// </summary>
     public class Atlas
     {
-        readonly List<AtlasPage> pages = new List<AtlasPage>();
         readonly List<AtlasRegion> regions = new List<AtlasRegion>();
 
-        public Atlas(string path, TextureLoader loader)
+        public Atlas(string path, XnaTextureLoader loader)
         {
             string dir = Path.GetDirectoryName(path);
             AtlasPage page = null;
@@ -76,9 +65,8 @@ namespace Spine
                 {
                     if (newPage)
                     {
-                        page = new AtlasPage { name = line };
+                        page = new AtlasPage();
                         loader.Load(page, Path.Combine(dir, line));
-                        pages.Add(page);
                         region = null;
                         newPage = false;
                     }

@@ -41,7 +41,6 @@ namespace Spine
 
     public class SkeletonData
     {
-        public string name;
         public readonly List<BoneData> bones = new List<BoneData>();
         public readonly List<SlotData> slots = new List<SlotData>();
         public readonly List<Skin> skins = new List<Skin>();
@@ -84,7 +83,7 @@ namespace Spine
         public SkeletonData ReadSkeletonData(string path)
         {
             JObject root = JObject.Parse(File.ReadAllText(path));
-            var data = new SkeletonData { name = Path.GetFileNameWithoutExtension(path) };
+            var data = new SkeletonData();
 
             foreach (JObject b in root["bones"])
             {

@@ -8,10 +8,6 @@ namespace WELLEVIO
     /// </summary>
     public class Container : Node
     {
-        public Container()
-        {
-        }
-
         public float Width
         {
             get { return Math.Abs(_scale.X) * LocalContentBounds().Width; }

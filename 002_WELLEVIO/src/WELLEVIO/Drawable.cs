@@ -25,10 +25,6 @@ namespace WELLEVIO
         /// </summary>
         public BoundingRect Bounds = new BoundingRect();
 
-        public Drawable()
-        {
-        }
-
         public void SetAnchor(float a)
         {
             Anchor = new Vector2(a, a);
@@ -70,8 +66,8 @@ namespace WELLEVIO
         }
 
         /// <summary>
-        /// Unscaled size of the content: the measured string of a Text, nothing for a Spine (its
-        /// stand-in has no geometry), otherwise the texture region.
+        /// Unscaled size of the content: the measured string of a Text, otherwise the texture region
+        /// (none for a Spine, which has no region).
         /// </summary>
         internal Vector2 ContentSize()
         {
@@ -80,7 +76,7 @@ namespace WELLEVIO
             {
                 return text.Style.Font == null || text.GetText() == null ? Vector2.Zero : text.Style.Font.MeasureString(text.GetText());
             }
-            if (this is Spine || TextureRegion == null)
+            if (TextureRegion == null)
             {
                 return Vector2.Zero;
             }

@@ -23,7 +23,6 @@ namespace WELLEVIO
         readonly GraphicsDevice device;
         readonly SpriteBatch batch;
         readonly BasicEffect plainEffect;
-        readonly AlphaTestEffect maskEffect;
         readonly Texture2D white;
 
         readonly VertexPositionColorTexture[] vertices = new VertexPositionColorTexture[MaxQuads * 4];
@@ -44,8 +43,6 @@ namespace WELLEVIO
             this.device = device;
             this.batch = batch;
             plainEffect = new BasicEffect(device) { TextureEnabled = true, VertexColorEnabled = true };
-            // Texels with no alpha are discarded, so a mask writes the stencil only where it shows.
-            maskEffect = new AlphaTestEffect(device) { VertexColorEnabled = true };
             white = new Texture2D(device, 1, 1);
             white.SetData(new[] { Color.White });
             for (int i = 0; i < MaxQuads; i++)
@@ -67,9 +64,7 @@ namespace WELLEVIO
             displayCount = 0;
             quadCount = 0;
             Viewport viewport = device.Viewport;
-            Matrix projection = Matrix.CreateOrthographicOffCenter(0, viewport.Width, viewport.Height, 0, 0, 1);
-            plainEffect.Projection = projection;
-            maskEffect.Projection = projection;
+            plainEffect.Projection = Matrix.CreateOrthographicOffCenter(0, viewport.Width, viewport.Height, 0, 0, 1);
         }
 
         public void EndRender()
@@ -274,8 +269,10 @@ namespace WELLEVIO
 
         Effect MaterialEffect(Material material)
         {
+            // The game's alpha-test effect discards texels with no alpha, so a mask writes the
+            // stencil only where it shows.
             if (material.depthStencilState == Material.alphaMaskWrite)
-                return maskEffect;
+                return Game.Instance.AlphaTestEffect;
             return material.effect ?? plainEffect;
         }
 

@@ -57,17 +57,17 @@ namespace WELLEVIO
 
         public static readonly TextureCacheT TextureCache = new TextureCacheT();
 
-        public Texture2D Texture { get; }
+        readonly Texture2D texture;
         internal Dictionary<string, TextureRegion2D> Regions { get; } = new Dictionary<string, TextureRegion2D>();
 
         public TextureAtlas(Texture2D texture)
         {
-            Texture = texture;
+            this.texture = texture;
         }
 
         public void Dispose()
         {
-            Texture.Dispose();
+            texture.Dispose();
         }
     }
 

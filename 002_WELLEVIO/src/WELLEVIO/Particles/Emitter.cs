@@ -18,8 +18,6 @@ namespace WELLEVIO.Particles
 			public Particle( TextureRegion2D region ) : base( region ) { }
 		}
 
-		static readonly Random random = new Random();
-
 		/// <summary>
 		/// Area particles spawn in when the config's spawnType is "rect", relative to the owner position.
 		/// </summary>
@@ -41,7 +39,6 @@ namespace WELLEVIO.Particles
 			this.parent = parent;
 			this.textures = textures;
 			this.config = config;
-			spawnRect = config.spawnRect;
 			emit = config.emit;
 		}
 
@@ -140,7 +137,7 @@ namespace WELLEVIO.Particles
 			if ( age >= life )
 				return;
 
-			TextureRegion2D region = textures[random.Next( textures.Length )];
+			TextureRegion2D region = Utils.SelectRandom( textures );
 			Particle p;
 			if ( pool.Count > 0 )
 			{
@@ -158,13 +155,13 @@ namespace WELLEVIO.Particles
 			Vector2 position = ownerPos + config.pos;
 			if ( config.spawnType == "rect" )
 			{
-				position.X += spawnRect.X + (float)random.NextDouble() * spawnRect.Width;
-				position.Y += spawnRect.Y + (float)random.NextDouble() * spawnRect.Height;
+				position.X += spawnRect.X + Mathf.Random() * spawnRect.Width;
+				position.Y += spawnRect.Y + Mathf.Random() * spawnRect.Height;
 			}
 			else if ( config.spawnType == "circle" )
 			{
-				float a = (float)(random.NextDouble() * Math.PI * 2);
-				float d = config.spawnCircle.Z * (float)Math.Sqrt( random.NextDouble() );
+				float a = Mathf.Random( 0, Mathf.PI * 2 );
+				float d = config.spawnCircle.Z * Mathf.Sqrt( Mathf.Random() );
 				position.X += config.spawnCircle.X + (float)Math.Cos( a ) * d;
 				position.Y += config.spawnCircle.Y + (float)Math.Sin( a ) * d;
 			}
@@ -210,7 +207,7 @@ namespace WELLEVIO.Particles
 
 		static float Range( Vector2 minMax )
 		{
-			return minMax.X + (float)random.NextDouble() * (minMax.Y - minMax.X);
+			return Mathf.Random( minMax.X, minMax.Y );
 		}
 
 		static float Value( PropertyNode<float> head, float t )

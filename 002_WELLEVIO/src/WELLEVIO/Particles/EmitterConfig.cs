@@ -28,7 +28,6 @@ namespace WELLEVIO.Particles
 		public bool addAtBack;
 		public bool emit;
 		public string spawnType;		// "point", "rect" or "circle"
-		public Rectangle spawnRect;
 		public Vector3 spawnCircle;		// x, y, radius
 
 		public EmitterConfig( JToken json )
@@ -56,12 +55,8 @@ namespace WELLEVIO.Particles
 			maxParticles = (int?)json["maxParticles"] ?? 1000;
 			particlesPerWave = (int?)json["particlesPerWave"] ?? 1;
 			pos = Pair( json["pos"], "x", "y" );
-			addAtBack = (bool?)json["addAtBack"] ?? false;
 			emit = (bool?)json["emit"] ?? true;
 			spawnType = (string)json["spawnType"] ?? "point";
-			JToken r = json["spawnRect"];
-			if ( r != null )
-				spawnRect = new Rectangle( (int)r["x"], (int)r["y"], (int)r["w"], (int)r["h"] );
 			JToken circle = json["spawnCircle"];
 			if ( circle != null )
 				spawnCircle = new Vector3( (float)circle["x"], (float)circle["y"], (float)circle["r"] );

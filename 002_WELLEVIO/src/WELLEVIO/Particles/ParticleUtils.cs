@@ -1,4 +1,3 @@
-using System.Globalization;
 using Microsoft.Xna.Framework;
 
 namespace WELLEVIO.Particles
@@ -10,8 +9,7 @@ namespace WELLEVIO.Particles
 		/// </summary>
 		public static Color HexToRGB( string hex )
 		{
-			int rgb = int.Parse( hex.TrimStart( '#' ), NumberStyles.HexNumber );
-			return new Color( (rgb >> 16) & 0xFF, (rgb >> 8) & 0xFF, rgb & 0xFF );
+			return default( Color ).FromHex( hex );
 		}
 	}
 }
