@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework.Audio;
@@ -5,17 +6,24 @@ using Microsoft.Xna.Framework.Media;
 using WELLEVIO;
 using Xunit;
 
-public class AudioTests
+public class AudioTests : GameTest
 {
     public AudioTests()
     {
-        GameRunner.Start();
-        // Loaded the way the game's manifest loader does it.
-        foreach (var uri in new[] { "audio/sfx/sfx_boulder_land_00", "audio/sfx/sfx_boulder_land_01", "audio/sfx/sfx_rover_loop_00", "audio/vo/vo_catboy_selected_00", "audio/vo/vo_gekko_selected_00" })
-        {
-            try { Game.Instance.Assets.GetSound(uri.Substring(uri.LastIndexOf('/') + 1)); }
-            catch (KeyNotFoundException) { Game.Instance.Assets.Load(uri, out SoundEffect _); }
-        }
+        // The game's sounds are 20 ms of silence, over before a test could look at them: these last a second. They
+        // join the sounds the game's AssetManager holds, under names of their own.
+        var sounds = (IDictionary<string, SoundEffect>)GameRunner.Field(Game.Instance.Assets, "sounds");
+        foreach (var name in new[] { "test_a", "test_b", "test_loop", "test_vo_a", "test_vo_b" })
+            if (!sounds.ContainsKey(name))
+                sounds[name] = new SoundEffect(new byte[22050 * 2], 22050, AudioChannels.Mono);
+    }
+
+    public override void Dispose()
+    {
+        foreach (var sound in Audio.playing)
+            sound.instance.Stop();
+        Audio.Update(0);
+        base.Dispose();
     }
 
     [Fact]
@@ -33,6 +41,7 @@ public class AudioTests
         Audio.UnMute(Audio.MuteType.Music);
         Assert.False(Audio.IsMute(Audio.MuteType.Music));
         Assert.Equal(MediaState.Playing, MediaPlayer.State);
+        Assert.Same(Game.Instance.Assets.GetMusic("music_levels_loop_00"), MediaPlayer.Queue.ActiveSong);
         Audio.StopMusic();
     }
 
@@ -42,13 +51,13 @@ public class AudioTests
         var names = Enumerable.Range(0, 30).Select(_ =>
         {
             int before = Audio.playing.Count;
-            Audio.PlayOneShot("sfx_boulder_land_00", "sfx_boulder_land_01");
+            Audio.PlayOneShot("test_a", "test_b");
             Assert.Equal(before + 1, Audio.playing.Count);
             Assert.Equal(SoundState.Playing, Audio.playing.Last().instance.State);
             return Audio.playing.Last().name;
         }).Distinct().OrderBy(n => n);
 
-        Assert.Equal(new[] { "sfx_boulder_land_00", "sfx_boulder_land_01" }, names);
+        Assert.Equal(new[] { "test_a", "test_b" }, names);
     }
 
     [Fact]
@@ -56,9 +65,9 @@ public class AudioTests
     {
         Audio.Mute(Audio.MuteType.Sound);
         int before = Audio.playing.Count;
-        Audio.PlayOneShot("sfx_boulder_land_00");
+        Audio.PlayOneShot("test_a");
         Assert.Equal(before, Audio.playing.Count);
-        SoundEffectInstance loop = Audio.PlaySound("sfx_rover_loop_00", true);
+        SoundEffectInstance loop = Audio.PlaySound("test_loop", true);
         Assert.Equal(SoundState.Playing, loop.State);
         Assert.Equal(0, loop.Volume);
 
@@ -72,18 +81,17 @@ public class AudioTests
     [Fact]
     public void VoiceOverWaitsItsDelayAndOnlyAnInterruptingLineCutsIn()
     {
-        Audio.PlayVO("vo_catboy_selected_00", 1);
+        Audio.PlayVO("test_vo_a", 1);
         Audio.Update(900);
-        Assert.DoesNotContain(Audio.playing, p => p.name == "vo_catboy_selected_00");
+        Assert.DoesNotContain(Audio.playing, p => p.name == "test_vo_a");
         Audio.Update(100);
-        var first = Audio.playing.Single(p => p.name == "vo_catboy_selected_00").instance;
+        var first = Audio.playing.Single(p => p.name == "test_vo_a").instance;
         Assert.Equal(SoundState.Playing, first.State);
 
-        Audio.PlayVO("vo_gekko_selected_00", 0, false);
-        Assert.DoesNotContain(Audio.playing, p => p.name == "vo_gekko_selected_00");
-        Audio.PlayVO("vo_gekko_selected_00");
+        Audio.PlayVO("test_vo_b", 0, false);
+        Assert.DoesNotContain(Audio.playing, p => p.name == "test_vo_b");
+        Audio.PlayVO("test_vo_b");
         Assert.Equal(SoundState.Stopped, first.State);
-        Assert.Contains(Audio.playing, p => p.name == "vo_gekko_selected_00" && p.instance.State == SoundState.Playing);
-        Audio.Update(0);
+        Assert.Contains(Audio.playing, p => p.name == "test_vo_b" && p.instance.State == SoundState.Playing);
     }
 }

@@ -1,31 +1,29 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.InteropServices;
-using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using WELLEVIO;
 using Xunit;
+using static GameRunner;
+using static Input;
 using Game = WELLEVIO.Game;
 
 /// <summary>
 /// The fight, rocket and rocket-to-Earth modes, each played from its level (LoadLevel, then the race preloader) to the
-/// results screen with the arrow keys and Enter, faked under Xvfb and read by the game's own Controller and Hud. The
-/// game is stepped through its own Update.
+/// results screen with the arrow keys and Enter, faked under Xvfb and read by the game's own Controller and Hud.
 /// </summary>
-public class FightRocketJobTests
+public class FightRocketJobTests : GameTest
 {
     [Fact]
     public void FirstFightTeachesTheMissilesAndDefeatsTheVillainWithThemToResults()
     {
-        var g = Started();
-        g.Common.save.fightTutorialComplete = false;
-        g.App.LoadLevel(6);
-        StepUntil(() => g.Scene.TopScene is FightModeScene);
-        var fight = (FightModeScene)g.Scene.TopScene;
-        var villain = (Villain)Get(fight, "villain");
-        var meter = (SegmentedLifeMeter)Get(fight, "villainLifeMeter");
-        var world = (RaceWorld)Get(fight, "world");
+        var g = Game.Instance;
+        g.App.LoadLevel(6); // on a first start's save: with its tutorial
+        Until(() => Top is FightModeScene, 60, 0.1f);
+        var fight = (FightModeScene)Top;
+        var villain = (Villain)Field(fight, "villain");
+        var meter = (SegmentedLifeMeter)Field(fight, "villainLifeMeter");
+        var world = (RaceWorld)Field(fight, "world");
         var thrown = new HashSet<RaceEntity>();
         var missiles = new HashSet<RaceEntity>();
         bool slowed = false;
@@ -39,13 +37,13 @@ public class FightRocketJobTests
             // Each segment of the meter above the villain is one life.
             if (villain.health < villain.maxHealth)
                 Assert.Equal(villain.health, meter.Children[0].Children.Sum(icon => icon.Children.Count(s => s.Visible)));
-            bool duel = (string)Get(fight, "state") == FightModeScene.STATE_DUEL;
+            bool duel = (string)Field(fight, "state") == FightModeScene.STATE_DUEL;
             if (duel) duels++;
             if (duel && villain.WorldZ < player.WorldZ + 400) behind++;
             return (duel ? villain : player.FindNearestPickup(2500), duel && player.IsPowerFull);
         });
 
-        Assert.Equal(FightModeScene.STATE_END, Get(fight, "state"));
+        Assert.Equal(FightModeScene.STATE_END, Field(fight, "state"));
         Assert.True(duels > 0 && behind == 0, $"the villain kept ahead in the duels but for {behind} of {duels} frames");
         Assert.True(g.Common.save.fightTutorialComplete);
         Assert.True(slowed, "the tutorial slowed time when the missiles were ready");
@@ -57,12 +55,12 @@ public class FightRocketJobTests
     [Fact]
     public void RocketFliesThroughTheHoopsAndIntoAnAsteroidAndLandsAtResults()
     {
-        var g = Started();
+        var g = Game.Instance;
         g.App.LoadLevel(5);
-        StepUntil(() => g.Scene.TopScene is RocketModeScene);
-        var rocket = (RocketModeScene)g.Scene.TopScene;
-        var hoops = (List<Hoop>)Get(rocket, "hoops");
-        var asteroids = (List<Obstacle>)Get(rocket, "obstacles");
+        Until(() => Top is RocketModeScene, 60, 0.1f);
+        var rocket = (RocketModeScene)Top;
+        var hoops = (List<Hoop>)Field(rocket, "hoops");
+        var asteroids = (List<Obstacle>)Field(rocket, "obstacles");
         bool boosted = false;
 
         // Through the hoops, and into the asteroids on the way.
@@ -82,19 +80,19 @@ public class FightRocketJobTests
     [Fact]
     public void RocketToEarthRacesLunagirlFlyingAheadInViewToResults()
     {
-        var g = Started();
+        var g = Game.Instance;
         g.App.LoadLevel(36);
-        StepUntil(() => g.Scene.TopScene is RocketModeSpecialScene);
-        var special = (RocketModeSpecialScene)g.Scene.TopScene;
-        var hoops = (List<Hoop>)Get(special, "hoops");
-        var lunagirl = (Passive)Get(special, "lunagirl");
-        var world = (RaceWorld)Get(special, "world");
+        Until(() => Top is RocketModeSpecialScene, 60, 0.1f);
+        var special = (RocketModeSpecialScene)Top;
+        var hoops = (List<Hoop>)Field(special, "hoops");
+        var lunagirl = (Passive)Field(special, "lunagirl");
+        var world = (RaceWorld)Field(special, "world");
         int ahead = 0, flying = 0;
 
         // She keeps the rocket's speed of the frame before: at a real frame rate that holds her ahead.
         Play(special, 1 / 60f, player =>
         {
-            if (player.MaxSpeed > 0 && !(bool)Get(special, "gameover"))
+            if (player.MaxSpeed > 0 && !(bool)Field(special, "gameover"))
             {
                 flying++;
                 if (lunagirl.WorldZ > player.WorldZ && world.ActiveEntities.Contains(lunagirl)) ahead++;
@@ -112,98 +110,21 @@ public class FightRocketJobTests
     /// </summary>
     static void Play(GameScene scene, float frame, Func<Player, (RaceEntity target, bool fire)> choose)
     {
-        var g = Game.Instance;
-        var player = (Player)Get(scene, "player");
+        var player = (Player)Field(scene, "player");
         bool enter = false;
         // Stepped many times faster than real time, the one-shot sounds would pile up past the device's voices; they
-        // are muted as the settings' sound button mutes them.
-        bool sounding = !Audio.IsMute(Audio.MuteType.Sound);
+        // are muted as the settings' sound button mutes them (Reset unmutes them).
         Audio.Mute(Audio.MuteType.Sound | Audio.MuteType.VO);
-        try
+        for (int i = 0; i < 200 / frame && !(Top is ResultsScene); i++)
         {
-            for (int i = 0; i < 200 / frame && !(g.Scene.TopScene is ResultsScene); i++)
-            {
-                var (target, fire) = choose(player);
-                float dx = target == null ? 0 : target.WorldX - player.WorldX;
-                Hold(Left, dx < -30);
-                Hold(Right, dx > 30);
-                enter = fire && !enter; // a press, then its release, which is when Hud fires
-                Hold(Enter, enter);
-                Step(frame);
-            }
+            var (target, fire) = choose(player);
+            float dx = target == null ? 0 : target.WorldX - player.WorldX;
+            Key(Keys.Left, dx < -30);
+            Key(Keys.Right, dx > 30);
+            enter = fire && !enter; // a press, then its release, which is when Hud fires
+            Key(Keys.Enter, enter);
+            Step(frame);
         }
-        finally
-        {
-            Hold(Left, false);
-            Hold(Right, false);
-            Hold(Enter, false);
-            if (sounding) Audio.UnMute(Audio.MuteType.Sound | Audio.MuteType.VO);
-        }
-        Assert.IsType<ResultsScene>(g.Scene.TopScene);
+        Assert.IsType<ResultsScene>(Top);
     }
-
-    // ---- the game, stepped, with keys faked under Xvfb ----
-
-    const ulong Left = 0xff51, Right = 0xff53, Enter = 0xff0d; // X keysyms
-
-    static readonly MethodInfo update = typeof(Microsoft.Xna.Framework.Game).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance);
-    static TimeSpan total;
-
-    /// <summary>The game loaded and its window focused, so it gets the faked keys.</summary>
-    static Game Started()
-    {
-        GameRunner.Start();
-        var g = Game.Instance;
-        StepUntil(() => g.Common.config != null);
-        SDL_ShowWindow(g.Window.Handle);
-        SDL_SetWindowInputFocus(g.Window.Handle);
-        StepUntil(() => g.TransitionsContainer.Children.Count == 0);
-        return g;
-    }
-
-    /// <summary>SDL's events go to MonoGame's key list as in its own loop, then the game updates.</summary>
-    static void Step(float seconds)
-    {
-        var platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game.Instance);
-        platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(platform, null);
-        var elapsed = TimeSpan.FromSeconds(seconds);
-        total += elapsed;
-        try { update.Invoke(Game.Instance, new object[] { new GameTime(total, elapsed) }); }
-        catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
-    }
-
-    static void StepUntil(Func<bool> done)
-    {
-        for (int i = 0; i < 600 && !done(); i++) Step(0.1f);
-        Assert.True(done(), "the game got there");
-    }
-
-    static object Get(object o, string field)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
-            if (f != null) return f.GetValue(o);
-        }
-        throw new MissingFieldException(o.GetType().Name, field);
-    }
-
-    static readonly HashSet<ulong> held = new HashSet<ulong>();
-    static IntPtr display;
-
-    static void Hold(ulong keysym, bool down)
-    {
-        if (down == held.Contains(keysym)) return;
-        if (display == IntPtr.Zero) display = XOpenDisplay(null);
-        XTestFakeKeyEvent(display, XKeysymToKeycode(display, keysym), down ? 1 : 0, 0);
-        XSync(display, 0);
-        if (down) held.Add(keysym); else held.Remove(keysym);
-    }
-
-    [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(string name);
-    [DllImport("libX11.so.6")] static extern int XSync(IntPtr display, int discard);
-    [DllImport("libX11.so.6")] static extern byte XKeysymToKeycode(IntPtr display, ulong keysym);
-    [DllImport("libXtst.so.6")] static extern int XTestFakeKeyEvent(IntPtr display, uint keycode, int isPress, ulong delay);
-    [DllImport("libSDL2-2.0.so.0")] static extern void SDL_ShowWindow(IntPtr window);
-    [DllImport("libSDL2-2.0.so.0")] static extern int SDL_SetWindowInputFocus(IntPtr window);
 }

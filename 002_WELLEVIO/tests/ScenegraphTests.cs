@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using WELLEVIO;
@@ -59,24 +58,11 @@ public class ScenegraphTests
         Assert.Equal(90, holder.Height);
     }
 
-    // The game itself, started with its content, gives the window, device and input the tests below use.
-    static WELLEVIO.Game StartedGame()
-    {
-        GameRunner.Start();
-        return WELLEVIO.Game.Instance;
-    }
-
-    [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(string name);
-    [DllImport("libX11.so.6")] static extern int XSync(IntPtr display, int discard);
-    // SDL reports the global mouse state it last took in, so it takes in the faked events first.
-    [DllImport("libSDL2-2.0.so.0")] static extern void SDL_PumpEvents();
-    [DllImport("libXtst.so.6")] static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, ulong delay);
-    [DllImport("libXtst.so.6")] static extern int XTestFakeButtonEvent(IntPtr display, uint button, int isPress, ulong delay);
-
     [Fact]
     public void ClickGoesToTheTopmostInteractiveNodeInsideItsHitAreaAndNotToAHiddenOne()
     {
-        var g = StartedGame();
+        // On the game's title, with its window and mouse.
+        var g = GameRunner.Reset();
         var clicks = new List<string>();
         Container Target(string name, Rectangle area)
         {
@@ -90,26 +76,9 @@ public class ScenegraphTests
         var hidden = Target("hidden", new Rectangle(0, 0, 1664, 768));
         hidden.Visible = false;
         var elsewhere = Target("elsewhere", new Rectangle(1300, 0, 200, 200));
-
-        // The virtual point (800, 400), through the letterbox and the window's place on the screen.
-        Rectangle box = g.RendererBounds;
-        int x = g.Window.ClientBounds.X + box.X + 800 * box.Width / g.VirtualScreenDimensions.Width;
-        int y = g.Window.ClientBounds.Y + box.Y + 400 * box.Height / g.VirtualScreenDimensions.Height;
-        IntPtr display = XOpenDisplay(null);
         try
         {
-            XTestFakeMotionEvent(display, -1, x, y, 0);
-            XSync(display, 0);
-            SDL_PumpEvents();
-            g.RunOneFrame();
-            XTestFakeButtonEvent(display, 1, 1, 0);
-            XSync(display, 0);
-            SDL_PumpEvents();
-            g.RunOneFrame();
-            XTestFakeButtonEvent(display, 1, 0, 0);
-            XSync(display, 0);
-            SDL_PumpEvents();
-            g.RunOneFrame();
+            Input.Click(new Vector2(800, 400));
         }
         finally
         {
@@ -117,6 +86,7 @@ public class ScenegraphTests
             top.Destroy();
             hidden.Destroy();
             elsewhere.Destroy();
+            GameRunner.Reset();
         }
         Assert.Equal(new[] { "top" }, clicks);
     }
@@ -125,7 +95,7 @@ public class ScenegraphTests
     public void SpritesDrawWhereTheirWorldMatrixPutsThemAndAMaskClipsItsSprite()
     {
         // Drawn as the game draws its stage: into a target of the virtual screen's size, with the sprites' own materials.
-        var g = StartedGame();
+        var g = GameRunner.Start();
         var device = g.GraphicsDevice;
         int width = g.VirtualScreenDimensions.Width, height = g.VirtualScreenDimensions.Height;
         using var target = new RenderTarget2D(device, width, height, false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8);

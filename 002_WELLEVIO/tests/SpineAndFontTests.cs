@@ -26,19 +26,7 @@ public class SpineAndFontTests
     [Fact]
     public void VillainAttackAnimationFiresItsAttackEventThenCompletesIntoIdle()
     {
-        GameRunner.Start();
-        AssetManager assets = Game.Instance.Assets;
-        try
-        {
-            assets.GetSpineData("lunagirl");
-        }
-        catch (KeyNotFoundException)
-        {
-            // As the game's manifest loads them, when the loading screen has not run yet.
-            assets.Load("lunagirl", "spine/lunagirl_0.4x", out SpineData _);
-            assets.Load("images/pj_gameplay_assets_1x", out TextureAtlas _);
-        }
-
+        GameRunner.Start(); // with the skeletons and atlases its manifest loads
         var view = new LunagirlProbe();
         view.Attack();
         for (int frame = 0; frame < 90; frame++)

@@ -2,12 +2,11 @@ using System;
 using WELLEVIO;
 using Xunit;
 
-public class TransitionTests
+public class TransitionTests : GameTest
 {
     [Fact]
     public void FadeTransitionCoversSignalsInThenUncoversSignalsOutAndGoes()
     {
-        GameRunner.Start();
         var container = Game.Instance.TransitionsContainer;
         int covered = -1, uncovered = -1, step = 0;
         Game.Instance.App.FadeTransition(() => covered = step, () => uncovered = step);
