@@ -70,7 +70,7 @@ public class LightComponentCS : Template
 
     GameObject parentGO = GOList.GetGo(transform.GetParent());
 
-    if (parentGO == null || parentGO.goId == 5000)
+    if (parentGO.goId == 5000)
       return;
 
     if (IsOnPriest)

@@ -447,6 +447,7 @@ public class MainMenuYL : Template
 		m_LevelSelect.AssignMe(MainMenuMe, TransIntro, TransLv1, TransLv2, TransLv3, TransOutro, TransGym, m_LevelSelectPosition);
 		m_Credits.AssignMe(MainMenuMe, m_CreditsPosition);
 		m_MainTitle.ScaleUI();
+		ScaleUI();
 	}
 
 	private void BlankFunction()
@@ -777,6 +778,7 @@ public class SpiderTransitionEnd : Template
 			if(!scaled)
 			{
 				ScaleUI();
+				scaled = true;
 				transform.position = new Vector3(0.5f, 0.5f, 0f);
 			}
 		}else

@@ -325,7 +325,7 @@ public class PlayerControllerComponent : Template
 
 	public bool IsNightmare()
 	{
-		return currState == ePlayerState.Nightmare;
+		return currState == ePlayerState.Nightmare || currState == ePlayerState.Chewing;
 	}
 
 	public bool IsChewing()
@@ -437,6 +437,7 @@ public class PlayerControllerComponent : Template
 		else PropHeld.GetComponent<Component_Throwable>()?.ThrowThis(force);
 		HoldingObject = GrabbingObject = false;
 		PropHeld = null;
+		if (claw != null) { Destroy(claw.goId); claw = null; }
 	}
 
 	////CHEWING

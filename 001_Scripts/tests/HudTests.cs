@@ -24,6 +24,9 @@ public class HudTests
         Level.Ui<UIComponent>("controls", "attack");
         Engine.AddComponent<GameUI>(Engine.CreateEntity("HUD"));
         Engine.AddComponent<TransformUIComponent>(Engine.CreateEntity("TransformUI"));
+        Level.Node(0, -8, 8);
+        Level.Enemy<Component_Enemy>(-8, 8);
+        MainMenuYL.scale = 0.9f;
         Engine.StartAll();
 
         Engine.Frame();
@@ -35,12 +38,19 @@ public class HudTests
         Engine.Frames(180);
         // The intro's wipe ran out, and the form's cooldown is over: the transform icon is ready.
         Assert.Equal(-1f, Level.Named("SpiderTransitionEnd").Widget(0).Uniforms["cut"]);
+        Assert.Equal(new Vector2(0.9f, 0.9f), Level.Named("SpiderTransitionEnd").Widget(0).Scale);
         Assert.Equal(1f, Level.Named("TransHUD_HotKey").Widget(0).Alpha);
 
         Level.ToNightmare();
         Engine.Frames(60);
         Assert.Equal(0.78431374f, Level.Named("ActiveAura").Widget(0).Color.w);
         Assert.True(Level.Named("Transform_HealthBurn").Widget(0).Cutoff > 0);
+
+        // Chewing is a Nightmare-form state: the HUD shows the chewing tooltip.
+        Level.MovePlayer(-8, 6.5f);
+        Engine.Press(Input.KeyCode.MOUSE_LEFT);
+        Engine.Frames(2);
+        Assert.Equal(new Vector2(0, 0.375f), Level.Named("GameUI_ToolTip").Widget(1).Min);
     }
 
     [Fact]

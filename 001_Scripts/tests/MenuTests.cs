@@ -72,6 +72,24 @@ public class MenuTests
     }
 
     [Fact]
+    public void OptionsPanelMovesItsWidgetsAndItsPlusButtonRaisesTheVolume()
+    {
+        // On a 600 px high screen the menu scales its widgets, the Escape tooltip's too, by 0.9.
+        Engine.ScreenCenter = new Vector2(400, 300);
+        Engine.LoadMap(Engine.MainMenuMap);
+        Assert.Equal(new Vector3(3, -3, 0), Level.Named("Options").Position);
+        Assert.Equal(new Vector3(3, -3, 0), Level.Named("OptionsTitle").Position);
+        Assert.Equal(new Vector2(0.9f, 0.9f), Level.Named("OptionsTitle").Widget(0).Scale);
+        Assert.Equal(new Vector2(0.9f, 0.9f), Level.Named("EscToolTip").Widget(0).Scale);
+
+        Click("Options_PlusVolumeButton");
+        Assert.Equal(6, Audio.CurrentVolume);
+        Assert.Equal("6", Level.Named("Options_VolumeString").Widget(0).Text);
+        Assert.Equal(0.6f, Engine.Volume, 5);
+        Assert.Contains("play1shot Sounds/SFX/UI Sounds/UI_Select.oga", Engine.Events);
+    }
+
+    [Fact]
     public void EscapeOnTheTitleAsksFirstAndQuitsOnlyOnYes()
     {
         Engine.LoadMap(Engine.MainMenuMap);
@@ -137,6 +155,10 @@ public class MenuTests
         // The level's collectible list shows its notice and names the find on its first entry.
         Assert.True(Level.Named("access").Active);
         Assert.Contains(Engine.Entities.Values, e => e.Widget(0).Text == "Collectible Found 0");
+        // The level's dialogue data opens the list through the script's private ShowUI.
+        Engine.DialogueCalls["Collectibles"] = new[] { "ShowUI" }.ToList();
+        Engine.PlayDialogue("Collectibles");
+        Assert.True(Level.Named("main").Active);
 
         // The article of item 0 burns in on the title; the others stay at the start cutoff.
         Engine.Scenes[Engine.MainMenuMap] = MenuScene;

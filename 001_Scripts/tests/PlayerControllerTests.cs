@@ -80,7 +80,7 @@ public class PlayerControllerTests
 
         Level.Tap(Input.KeyCode.MOUSE_RIGHT);
         Assert.True(PlayerControllerComponent.GrabbingObject);
-        Engine.Frames(120);
+        Engine.Frames(60);
         Assert.False(PlayerControllerComponent.GrabbingObject);
         Assert.True(PlayerControllerComponent.HoldingObject);
         Assert.Equal(1.5f, Engine.Get(prop).Position.x, 3);
@@ -92,6 +92,9 @@ public class PlayerControllerTests
         Assert.False(PlayerControllerComponent.HoldingObject);
         Assert.True(throwable.mThrown);
         Assert.True(Engine.Get(prop).Velocity.y > 10f);
+        // Letting go ends the claw, so it does not drag the crate back.
+        Engine.Frames(60);
+        Assert.True(Engine.Get(prop).Position.y > 4f);
     }
 
     [Fact]

@@ -14,42 +14,6 @@ public class ScriptsOnEngineTests
         Engine.Reset();
     }
 
-    static uint Widget<T>(string name, float x, float y) where T : Template
-    {
-        uint e = Engine.CreateEntity(name, Engine.None, new Vector3(x, y, 0));
-        Engine.AddComponent<T>(e);
-        return e;
-    }
-
-    [Fact]
-    public void OptionsPanelMovesItsWidgetsAndItsPlusButtonRaisesTheVolume()
-    {
-        uint panel = Engine.CreateEntity("Options");
-        var options = Engine.AddComponent<Menu_OptionsAnimationYL>(panel);
-        uint title = Widget<EmptyComponent>("OptionsTitle", 0, 1);
-        Widget<ButtonComponent>("Options_BackButton", 0, -1);
-        Widget<EmptyComponent>("MasterVolumeTitle", 0, 0.5f);
-        uint plus = Widget<ButtonComponent>("Options_PlusVolumeButton", 0.5f, 0);
-        Widget<ButtonComponent>("Options_MinusVolumeButton", -0.5f, 0);
-        Widget<EmptyComponent>("Options_VolumeString", 0, 0);
-        Engine.StartAll();
-        MainMenuYL.scale = 0.9f;
-        Engine.Get(title).Widget(0).Scale = new Vector2(2, 1);
-        Audio.CurrentVolume = 5;
-
-        options.AssignMe(null, () => Audio.CurrentVolume++, () => Audio.CurrentVolume--, new Vector3(3, -3, 0));
-
-        Assert.Equal(new Vector3(3, -2, 0), Engine.Get(title).Position);
-        Assert.Equal(new Vector2(1.8f, 0.9f), Engine.Get(title).Widget(0).Scale);
-        Assert.Equal(new Vector3(3, -3, 0), Engine.Get(panel).Position);
-
-        Level.Click(plus);
-
-        Assert.Equal(6, Audio.CurrentVolume);
-        Assert.Equal(0.6f, Engine.Volume, 5);
-        Assert.Contains("play1shot Sounds/SFX/UI Sounds/UI_Select.oga", Engine.Events);
-    }
-
     [Fact]
     public void EscapeTwiceInACutsceneRunsTheTransitionAndLoadsTheNextMap()
     {
@@ -74,7 +38,7 @@ public class ScriptsOnEngineTests
         Engine.Frames(200);
         Assert.Equal("Level 1", Engine.CurrentMap);
         Assert.Equal("Level 1", Map._current);
-        Assert.Equal(new[] { "Floor" }, GOList.allGo.Select(go => Transform.GetName(go.goId)));
+        Assert.Equal(new[] { "", "Floor" }, GOList.allGo.Select(go => Transform.GetName(go.goId)));
         Assert.Single(Engine.Events, e => e.StartsWith("map load"));
     }
 

@@ -53,6 +53,24 @@ public class FightRocketJobTests : GameTest
     }
 
     [Fact]
+    public void FightLostToThreeRockHitsInADuelEndsAtResults()
+    {
+        Game.Instance.App.LoadLevel(6);
+        Until(() => Top is FightModeScene, 60, 0.1f);
+        var fight = (FightModeScene)Top;
+        var world = (RaceWorld)Field(fight, "world");
+
+        // Into the orbs until the duel, then into the villain's rocks, never firing.
+        Play(fight, 0.05f, player => ((string)Field(fight, "state") == FightModeScene.STATE_DUEL
+            ? world.Entities.OfType<Rock>().Where(r => r.WorldZ > player.WorldZ).OrderBy(r => r.WorldZ).FirstOrDefault()
+            : player.FindNearestPickup(2500), false));
+
+        Assert.Equal(0, ((Player)Field(fight, "player")).health);
+        Assert.Equal(FightModeScene.STATE_LOSE, Field(fight, "state"));
+        Assert.Equal(Villain.STATE_WIN, Field(Field(fight, "villain"), "state"));
+    }
+
+    [Fact]
     public void RocketFliesThroughTheHoopsAndIntoAnAsteroidAndLandsAtResults()
     {
         var g = Game.Instance;

@@ -110,7 +110,7 @@ public class MenuJobTests : GameTest
         Run(1);
         Assert.Equal("owlette", ((CharacterCarousel)Field(select, "carousel")).SelectedCharacter);
         Click(select, "playButton");
-        Show(() => Top is LevelSelectScene);
+        Show(() => Top.GetType().Name == "LevelSelectScene");
         Assert.Equal("owlette", g.Common.selectedCharacter);
     }
 
@@ -119,7 +119,7 @@ public class MenuJobTests : GameTest
     {
         var g = Game.Instance;
         g.App.ShowLevelSelectScene();
-        Show(() => Top is LevelSelectScene);
+        Show(() => Top.GetType().Name == "LevelSelectScene");
         var levels = Top;
         Run(1);
         Click(levels, "settingsButton");
@@ -130,14 +130,14 @@ public class MenuJobTests : GameTest
         Show(() => Top is CharacterSelectScene);
 
         g.App.ShowLevelSelectScene();
-        Show(() => Top is LevelSelectScene);
+        Show(() => Top.GetType().Name == "LevelSelectScene");
         Run(1);
         var button = ((System.Collections.Generic.List<LevelSelectButton>)Field(Top, "levelButtons")).First(b => !b.Locked
             && b.WorldMatrix.Translation.X > g.GetLeftEdge() + 100 && b.WorldMatrix.Translation.X < g.GetRightEdge() - 100);
         var at = button.WorldMatrix.Translation;
         Drag(at + new Vector2(0, 300), at, 6); // a drag from the ground onto the level starts nothing
         Run(0.5f);
-        Assert.True(Top is LevelSelectScene);
+        Assert.True(Top.GetType().Name == "LevelSelectScene");
         Click(at);
         Show(() => Top is RacePreloaderScene);
         Assert.Equal((int)button.Index, g.Common.level.ID);

@@ -20,7 +20,7 @@ public class RaceModeJobTests : GameTest
     {
         var g = Game.Instance;
         g.App.ShowLevelSelectScene();
-        Until(() => Top is LevelSelectScene && g.TransitionsContainer.Children.Count == 0, 60, 0.1f);
+        Until(() => Top.GetType().Name == "LevelSelectScene" && g.TransitionsContainer.Children.Count == 0, 60, 0.1f);
         Tap(Keys.Enter); // level 1 has the focus
         Until(() => Top is RaceModeScene, 60, 0.1f);
         var race = (RaceModeScene)Top;
@@ -41,12 +41,13 @@ public class RaceModeJobTests : GameTest
     }
 
     [Fact]
-    public void FollowLevelSteeredWithTheArrowKeysReachesResults()
+    public void FollowLevelSteeredWithTheArrowKeysReachesResultsBehindTheCompanion()
     {
         var g = Game.Instance;
         g.App.LoadLevel(2);
         Until(() => Top is NavigateModeScene, 60, 0.1f);
         var follow = (NavigateModeScene)Top;
+        var companion = (Passive)Field(follow, "passiveAI");
         float minX = 0, maxX = 0;
         PlayToResults(follow, (player, toward, fire) =>
         {
@@ -55,6 +56,7 @@ public class RaceModeJobTests : GameTest
             maxX = Math.Max(maxX, player.WorldX);
         });
         Assert.True(minX < -50 && maxX > 50, $"steered between {minX} and {maxX}");
+        Assert.Equal(Passive.STATE_END, Field(companion, "state")); // set when it crosses the finish line
     }
 
     [Fact]

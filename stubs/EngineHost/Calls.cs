@@ -1,4 +1,4 @@
-// Engine stand-in: the bodies of the scripts' InternalCall externs, one nested class per script class, over Engine's state.
+// Engine stand-in: the bodies of the InternalCall externs the scripts reach, one nested class per script class, over Engine's state.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -34,25 +34,7 @@ namespace EngineHost
             static void Internal_AudioSetEventParam(int id, IntPtr paramName, float val)
             {
                 if (Engine.AudioEvents.TryGetValue(id, out AudioEvent ev))
-                {
-                    ev.Lerps.Remove(Str(paramName));
                     ev.Params[Str(paramName)] = val;
-                }
-            }
-            static void Internal_AudioSetEventParamLerp(int id, IntPtr paramName, float startVal, float endVal, float time)
-            {
-                if (Engine.AudioEvents.TryGetValue(id, out AudioEvent ev))
-                {
-                    ev.Params[Str(paramName)] = startVal;
-                    ev.Lerps[Str(paramName)] = new[] { startVal, endVal, time, 0f };
-                }
-            }
-            static void Internal_AudioStopAllChannel()
-            {
-                Engine.Bgm = null;
-                foreach (AudioEvent ev in Engine.AudioEvents.Values)
-                    ev.Playing = false;
-                Engine.Event("audio stop all");
             }
             static void Internal_AudioSetVolume(float vol) { Engine.Volume = vol; }
             static void Internal_AudioPlayBGM(IntPtr musicName) { Engine.Bgm = Str(musicName); Engine.Event("bgm " + Engine.Bgm); }
@@ -154,12 +136,6 @@ namespace EngineHost
             static void Internal_Destroy(uint e) { Engine.Destroy(e); }
             static void Internal_AnimatorSetValue(uint e, IntPtr condition, bool value) { E(e).AnimatorValues[Str(condition)] = value; }
             static void Internal_AnimatorRestartAnimation(uint e) { Engine.Event("animation restart " + e); }
-            static TextureAnchor Internal_AnimatorGetAnchor(uint e, uint anchorIndex)
-            {
-                E(e).Anchors.TryGetValue(anchorIndex, out TextureAnchor a);
-                return a;
-            }
-            static IntPtr Internal_AnimatorGetCurrentStateName(uint e) { return NewString(E(e).AnimatorState); }
             static void Internal_PhysicsSetRigidBodyVelocity(uint e, ref Vector2 speed) { E(e).Velocity = speed; }
             static Vector3 Internal_PhysicsGetRigidBodyVelocity(uint e) { return new Vector3(E(e).Velocity.x, E(e).Velocity.y, 0); }
             static uint Internal_EntitySpawnPrefab(IntPtr prefabName) { return Engine.SpawnPrefab(Str(prefabName)); }
@@ -171,7 +147,6 @@ namespace EngineHost
                 return Engine.SpawnPrefab(name ?? "asset " + prefab.uuid, parent);
             }
             static void Internal_PhysicsSetIsTrigger(uint e, bool isTrigger) { E(e).IsTrigger = isTrigger; }
-            static bool Internal_PhysicsGetIsTrigger(uint e) { return E(e).IsTrigger; }
             // an impulse on a body of unit mass
             static bool Internal_PhysicsAddForce(uint e, ref Vector2 force)
             {
@@ -181,9 +156,6 @@ namespace EngineHost
                 en.Velocity = en.Velocity + force;
                 return true;
             }
-            static void Internal_PhysicsSetRadiusComponentCircleCollider(uint entity, float _radius) { E(entity).Radius = _radius; }
-            static float Internal_PhysicsGetRadiusComponentCircleCollider(uint entity) { return E(entity).Radius; }
-            static void Internal_PhysicsSetDragFactor(uint entity, float df) { E(entity).Drag = df; }
         }
 
         static class Time

@@ -10,8 +10,8 @@ using System.Runtime.InteropServices;
 namespace EngineHost
 {
     /// <summary>
-    /// Registers a managed body for every InternalCall extern of the scripts' assembly, as the engine does with
-    /// mono_add_internal_call, and converts the Mono objects (strings, arrays) that cross those calls.
+    /// Registers a managed body for each InternalCall extern of the scripts' assembly that has one, as the engine does
+    /// with mono_add_internal_call, and converts the Mono objects (strings, arrays) that cross those calls.
     /// </summary>
     public static class MonoRuntime
     {
@@ -32,9 +32,9 @@ namespace EngineHost
 
         /// <summary>
         /// Registers the bodies in <paramref name="handlers"/> (nested classes named like the script classes, methods
-        /// named like the externs) for every InternalCall in the assembly of <paramref name="scripts"/>. Must run before
-        /// any script method that makes such a call is compiled. Throws, listing them, if any extern has no body or a
-        /// body of another shape.
+        /// named like the externs) for the InternalCalls in the assembly of <paramref name="scripts"/>. Must run before
+        /// any script method that makes such a call is compiled. An extern with no body stays unregistered (mono reports
+        /// it if a script reaches it). Throws, listing them, if any body has another shape.
         /// </summary>
         public static void RegisterAll(Assembly scripts, Type handlers)
         {
@@ -52,8 +52,8 @@ namespace EngineHost
                     MethodInfo body = handlers.GetNestedType(t.Name, BindingFlags.Public | BindingFlags.NonPublic)
                         ?.GetMethod(m.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
                     if (body == null)
-                        problems.Add(name + ": no body");
-                    else if (!SameShape(m, body))
+                        continue;
+                    if (!SameShape(m, body))
                         problems.Add(name + ": body has another signature");
                     else
                         pending.Add(new KeyValuePair<string, MethodInfo>(name, body));

@@ -6,13 +6,11 @@ namespace Spine
 {
     public class Event
     {
-        public EventData Data { get; private set; }
         public float Time { get; private set; }
         internal string stringValue;
 
         public Event(EventData data, float time)
         {
-            Data = data;
             Time = time;
             stringValue = data.stringValue;
         }

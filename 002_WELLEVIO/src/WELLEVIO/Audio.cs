@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Media;
-
-[assembly: InternalsVisibleTo("WELLEVIOTests")]
 
 namespace WELLEVIO
 {
@@ -26,7 +23,6 @@ namespace WELLEVIO
 
         internal class Playing
         {
-            public string name;
             public SoundEffectInstance instance;
             public MuteType type;
             /// <summary>
@@ -194,7 +190,7 @@ namespace WELLEVIO
             instance.IsLooped = loop;
             instance.Volume = IsMute(type) ? 0 : 1;
             instance.Play();
-            playing.Add(new Playing { name = name, instance = instance, type = type, kept = kept });
+            playing.Add(new Playing { instance = instance, type = type, kept = kept });
             return instance;
         }
 

@@ -39,7 +39,7 @@ namespace WELLEVIO
 				{
 					passiveAI.OnRaceEnd();
 				});
-			world.AddEntity(passiveAI, new Vector3(0f, 0f, 2000f));
+			world.AddEntity(passiveAI, new Vector3(0f, 0f, 2000f), true);
 
 			passiveAI.FinishLine = endFlags[0].WorldPosition.Z;
 

@@ -652,6 +652,13 @@ namespace WELLEVIO
 			health = maxHealth;
 		}
 
+		public override void TakeDamage(float duration = 1f)
+		{
+			Signals.lifeLost.Dispatch(null);
+
+			if (health <= 0) Signals.dead.Dispatch(null);
+		}
+
 		/// <summary>
 		/// Shrinks the view, cuts MaxSpeed and MaxAcceleration to 80% once the tween ends, and
 		/// restores them 6 seconds later; callback runs after the cut.

@@ -97,9 +97,8 @@ namespace WELLEVIO
 		public void SetHeight(int height)
 		{
 			this.height = height;
-			// Total height less the fixed ends; a height smaller than top and bottom together
-			// makes this negative.
-			this.mid.Height = height - this.top.TextureRegion.Size.Y - this.bottom.TextureRegion.Size.Y;
+			// Total height less the fixed ends, never below 0.
+			this.mid.Height = MathHelper.Max(0, height - this.top.TextureRegion.Size.Y - this.bottom.TextureRegion.Size.Y);
 
 			this.bottom.Y = this.top.TextureRegion.Size.Y + this.mid.Height;
 
