@@ -396,7 +396,6 @@ public class PlayerControllerComponent : Template
 		GrabbingObject = HoldingObject = true;
 		PropHeld.GetComponent<Component_Enemy>()?.SetNextStateHighPriority(eEnemyState.Throwable);
 
-		if (claw != null) Destroy(claw.goId);
 		claw = GetComponent<Projectile>(InstantiateAsChild("Instances/Claw"));
 		claw.targetTrans = PropHeld.transform;
 		claw.parentTrans = transform;
@@ -435,6 +434,14 @@ public class PlayerControllerComponent : Template
 		Component_Enemy enemy = PropHeld.GetComponent<Component_Enemy>();
 		if (enemy != null) enemy.ThrowWithForce(ref force);
 		else PropHeld.GetComponent<Component_Throwable>()?.ThrowThis(force);
+		LetGo();
+	}
+
+	/// <summary>
+	/// Ends the hold and the claw with it, so the claw's return phase doesn't drag the prop back.
+	/// </summary>
+	void LetGo()
+	{
 		HoldingObject = GrabbingObject = false;
 		PropHeld = null;
 		if (claw != null) { Destroy(claw.goId); claw = null; }
@@ -477,11 +484,7 @@ public class PlayerControllerComponent : Template
 		if (!held || MaxChew())
 		{
 			chewTarget.DealDamage(chewTarget.GetCurrHealth());
-			if (HoldingObject && PropHeld == chewTarget.gameObject)
-			{
-				HoldingObject = GrabbingObject = false;
-				PropHeld = null;
-			}
+			if (HoldingObject && PropHeld == chewTarget.gameObject) LetGo();
 			chewTarget = null;
 			childAnimator.SetValue("isChewing", false);
 			SetNextState(ePlayerState.Nightmare);
