@@ -7,6 +7,8 @@ public class ButtonComponent : UIComponent
     /// </summary>
     static public float glareTimer = 0f;
     static public float clickTimer = 0f;
+    // The button whose hover started the glare; only it counts the shared timer down.
+    static ButtonComponent glareButton;
     public Action ButtonAction;
     public bool mouseOver = false;
 
@@ -58,11 +60,14 @@ public class ButtonComponent : UIComponent
         if (firstAction)
         {
             glareTimer = 0.2f;
+            glareButton = this;
             Audio.Play1Shot("Sounds/SFX/UI Sounds/UI_HoverOverButton.oga");
             firstAction = false;
         }
 
         // Sets the glare every frame, including from buttons that are not hovered.
+        if (glareButton == this)
+            glareTimer = Math.Max(0f, glareTimer - Time.deltaTimeUnscaled);
         PostProcess.SetLensGlare(glareTimer);
 
         // Make button lerpedly bigger if mouse Over

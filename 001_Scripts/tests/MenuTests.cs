@@ -72,6 +72,18 @@ public class MenuTests
     }
 
     [Fact]
+    public void HoveringAButtonFlashesTheLensGlareForAMoment()
+    {
+        Engine.LoadMap(Engine.MainMenuMap);
+        ToMainMenu();
+        Engine.Hovered = Level.Named("MM_OptionsButton").Id;
+        Engine.Frame();
+        Assert.True(Engine.LensGlare > 0.15f);
+        Engine.Frames(30);
+        Assert.Equal(0f, Engine.LensGlare);
+    }
+
+    [Fact]
     public void OptionsPanelMovesItsWidgetsAndItsPlusButtonRaisesTheVolume()
     {
         // On a 600 px high screen the menu scales its widgets, the Escape tooltip's too, by 0.9.
