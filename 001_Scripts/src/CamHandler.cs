@@ -63,7 +63,7 @@ public class CamHandler : Template
 			transform.globalPosition = mFocusTarget;
 			return false;
 		case MotionType.SMOOTHLERP:
-			// This time counter is advanced but never read by the motions shown.
+			// This time counter is advanced but not read by this motion.
 			mCurrMotionTime += Time.deltaTime * mMoveSpeed;
 			// Frame-rate dependent easing: each frame closes speed/10 of the remaining gap.
 			// Example: speed 1 moves 10% of the gap per frame, so the step shrinks as it nears the
@@ -92,6 +92,19 @@ public class CamHandler : Template
 
 				return true;
 			}
+			return false;
+		case MotionType.SINWAVE:
+			mCurrMotionTime += Time.deltaTime * mMoveSpeed;
+			if (mCurrMotionTime >= 1.0f)
+			{
+				Debug.Log("CAM HANDLER REACHED TARGET");
+				transform.globalPosition = mEndAnchorPoint;
+				mMotionType = MotionType.FOCUSTARGET;
+
+				return true;
+			}
+			newPos = mStartAnchorPoint + (mEndAnchorPoint - mStartAnchorPoint) * mCurrMotionTime;
+			transform.globalPosition = newPos + new Vector3(0, 1, 0) * (mAmplitude * (float)Math.Sin(Math.PI * mCurrMotionTime + mSinWaveOffset));
 			return false;
 		default:
 			throw new AccessViolationException("CamHandler: Undefined Motion Type");
