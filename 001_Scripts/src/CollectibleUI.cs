@@ -66,8 +66,8 @@ public class CollectibleUI : Template
 				Back ();
 			}
 
-			// The static counter tracks how many collections have been shown. More than 8
-			// collected would index past the list.
+			// The static counter tracks how many collections have been shown. Collections
+			// beyond the 8 buttons are counted but get no label.
 			if (checkCollectileUICount != CollectibleManager.CheckCollectibleCount ()) {
 				UpdateCollectibles ();
 			}
@@ -105,7 +105,8 @@ public class CollectibleUI : Template
 	{
 		int id = CollectibleManager.GetLatestCollectibleID ();
 		ShowAccess ();
-		UI.Widget_UpdateText (mAllCollectibleElement[checkCollectileUICount], 0, "Collectible Found " + id);
+		if (checkCollectileUICount < mAllCollectibleElement.Count)
+			UI.Widget_UpdateText (mAllCollectibleElement[checkCollectileUICount], 0, "Collectible Found " + id);
 		++checkCollectileUICount;
 	}
 
