@@ -143,6 +143,7 @@ public class Component_Enemy: Template
 
 
     protected int mFranticMeter = 0;
+    private bool mFranticRangeReduced = false;
 
 
     public float mAttackRange = 4.0f;
@@ -349,11 +350,11 @@ public class Component_Enemy: Template
         UpdateStateMachine();
         CheckDialogue();
 
-        // While the meter is 3 or more this divides the range again every frame, so it shrinks
-        // toward zero quickly (9, 3, 1, 0.33...), and Start resets it only once.
-        if (mFranticMeter >= 3)
+        // Once the meter reaches 3 the range is divided by 3 a single time (9 becomes 3).
+        if (mFranticMeter >= 3 && !mFranticRangeReduced)
         {
             mLightFoundRange /= 3.0f;
+            mFranticRangeReduced = true;
         }
 
 
@@ -1045,8 +1046,8 @@ public class Component_Enemy: Template
 
             mStoppedRunningAway = false;
 
-            // Moving less than 0.3 units a frame for 2.6 s in a row counts as cornered and goes to
-            // DeadEnd.
+            // Staying within 0.3 units of the same spot for 2.6 s in a row counts as cornered and
+            // goes to DeadEnd.
             if (Vector3.GetDistance(mPrevPosition, transform.position) < 0.3f)
             {
                 mTimeOnSameLocation += Time.deltaTime;
@@ -1057,9 +1058,11 @@ public class Component_Enemy: Template
                 }
             }
             else
+            {
                 mTimeOnSameLocation = 0.0f;
+                mPrevPosition = transform.position;
+            }
 
-            mPrevPosition = transform.position;
             mEnemyManager.PingAllSuspicious(transform.position, 10.0f);
 
         }
@@ -2200,11 +2203,11 @@ public class Component_Enemy: Template
     {
         System.Random random = new System.Random();
         float bit = maxInvestigateDistance - minInvestigateDistance;
-        // Integer division: each term is (1..9 minus 0..19) / 10, giving -1, 0 or 0 after
-        // truncation, so each axis offset is -bit or 0. Example: 4 and 6.5 give bit 2.5.
+        // Each term is (1..9 minus 0..19) / 10, giving -1.8 to 0.9, scaled by bit on each axis.
+        // Example: 4 and 6.5 give bit 2.5.
         Vector3 target = new Vector3(
-            (random.Next(1, 10) - random.Next(0, 20)) / 10, 
-            (random.Next(1, 10) - random.Next(0, 20)) / 10, 
+            (random.Next(1, 10) - random.Next(0, 20)) / 10.0f, 
+            (random.Next(1, 10) - random.Next(0, 20)) / 10.0f, 
             0.0f)
          * bit + transform.globalPosition;
 
@@ -2305,7 +2308,7 @@ public class Component_Enemy: Template
                     continue;
                 }
 
-                bool mightReact = false;
+                bool mightReact = true;
 
                 //if he doesnt remember any other dead bodies
                 if (mRememberedDeadBodiesList.Count == 0)
@@ -2319,9 +2322,9 @@ public class Component_Enemy: Template
                 {
 
                     //if it's familiar, im not going to react
-                    if ((old - dPPos).GetSquaredMagnitude() > mIgnoreRadius * mIgnoreRadius)
+                    if ((old - dPPos).GetSquaredMagnitude() <= mIgnoreRadius * mIgnoreRadius)
                     {
-                        mightReact = true;
+                        mightReact = false;
                     }
 
                 }
@@ -2357,7 +2360,7 @@ public class Component_Enemy: Template
                     continue;
                 }
 
-                bool mightReact = false;
+                bool mightReact = true;
 
                 //if he doesnt remember any other dead bodies
                 if (mRememberedDeadBodiesList.Count == 0)
@@ -2371,9 +2374,9 @@ public class Component_Enemy: Template
                 {
 
                     //if it's familiar, im not going to react
-                    if ((old - dWPos).GetSquaredMagnitude() > mIgnoreRadius * mIgnoreRadius)
+                    if ((old - dWPos).GetSquaredMagnitude() <= mIgnoreRadius * mIgnoreRadius)
                     {
-                        mightReact = true;
+                        mightReact = false;
                     }
 
                 }

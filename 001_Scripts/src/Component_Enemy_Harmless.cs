@@ -101,8 +101,8 @@ public class Component_Enemy_Harmless : Component_Enemy
 
             mStoppedRunningAway = false;
 
-            // Moving less than 0.3 units in a frame counts as stuck. Being stuck for more than 2.6
-            // seconds in total means the enemy is cornered at a dead end.
+            // Staying within 0.3 units of the same spot counts as stuck. Being stuck for more than
+            // 2.6 seconds in a row means the enemy is cornered at a dead end.
             if (Vector3.GetDistance(mPrevPosition, transform.position) < 0.3f)
             {
                 mTimeOnSameLocation += Time.deltaTime;
@@ -113,9 +113,10 @@ public class Component_Enemy_Harmless : Component_Enemy
                 }
             }
             else
+            {
                 mTimeOnSameLocation = 0f;
-
-            mPrevPosition = transform.position;
+                mPrevPosition = transform.position;
+            }
             
             mEnemyManager.PingAllSuspicious(transform.position, 10.0f);
         }

@@ -60,6 +60,66 @@ public class EnemyTests
         Assert.True(Level.Run(() => enemy.GetCurrentState() == eEnemyState.Investigate, 330));
     }
 
+    [Theory, InlineData(false), InlineData(true)]
+    public void WorkerFleeingWithNoLightKeepsRunningWhileItIsNotCornered(bool harmless)
+    {
+        Level.Node(0, 0, 0);
+        Level.MovePlayer(0, 3);
+        Component_Enemy enemy = harmless ? Level.Enemy<Component_Enemy_Harmless>(0, 0) : Level.Enemy<Component_Enemy>(0, 0);
+        Engine.StartAll();
+        Level.ToNightmare();
+        Level.MovePlayer(3, 0);
+
+        Assert.True(Level.Run(() => enemy.GetCurrentState() == eEnemyState.HideInLight));
+        Level.Run(180);
+        Assert.Equal(eEnemyState.HideInLight, enemy.GetCurrentState());
+        Assert.True(Level.At(enemy).x < -8f);
+    }
+
+    [Fact]
+    public void WorkerPanicsOnlyOnceAtEachDeadBodyItSees()
+    {
+        Level.Node(0, -3, 0);
+        Level.Node(1, 1, 0);
+        Level.Light(-2, -2, 1);
+        Level.MovePlayer(-8, 8);
+        var enemy = Level.Enemy<Component_Enemy>(-3, 0);
+        var manager = GOList.GetGameObjectWithComponent<Enemy_Manager>().GetComponent<Enemy_Manager>();
+        manager.deadWorkerPos.Add(new Vector3(5, 2, 0));
+        manager.deadWorkerPos.Add(new Vector3(5, -2, 0));
+        Engine.StartAll();
+        // Only the bodies scare it.
+        enemy.SetIgnorePlayer(true);
+
+        int panics = 0;
+        eEnemyState last = eEnemyState.Patrol;
+        Level.Run(() =>
+        {
+            if (last != eEnemyState.PanicPause && enemy.GetCurrentState() == eEnemyState.PanicPause)
+                ++panics;
+            last = enemy.GetCurrentState();
+            return panics > 2;
+        }, 2400);
+        Assert.Equal(2, panics);
+    }
+
+    [Fact]
+    public void FranticWorkerStillHidesInALightCloseBy()
+    {
+        Level.Node(0, 0, 0);
+        var light = Level.Light(-2, 0, 1);
+        Level.MovePlayer(9.5f, 0);
+        var enemy = Level.Enemy<Component_Enemy>(0, 0);
+        Engine.StartAll();
+        // Three bodies found make it frantic: it looks for lights only 3 units around.
+        for (int i = 0; i < 3; ++i)
+            enemy.PingPanic(new Vector3(4, 3 * i - 3, 0), true);
+
+        Assert.True(Level.Run(() => enemy.GetCurrentState() == eEnemyState.HideInLight));
+        Assert.True(Level.Run(() => enemy.GetStoppedRunningAway(), 120));
+        Assert.True(Vector3.GetDistance(Level.At(enemy), Level.At(light)) <= 1.5f);
+    }
+
     [Fact]
     public void ThrownEnemyKillsTheOneItHitsAndTheirPickupsHealThePlayer()
     {
