@@ -527,7 +527,7 @@ public class Enemy_Manager : Template
                     // same unless it is hiding in light and still running away.
                     if (enemy.GetCurrentState() == eEnemyState.Patrol || enemy.GetCurrentState() == eEnemyState.Idle ||
                         enemy.GetCurrentState() == eEnemyState.Investigate || enemy.GetCurrentState() == eEnemyState.InvestigatePause ||
-                        enemy.GetCurrentState() == eEnemyState.DeadEnd || enemy.GetCurrentState() == eEnemyState.HideInLight)
+                        enemy.GetCurrentState() == eEnemyState.DeadEnd)
                     {
                         if (it == EnemySpawnParams.Type.Contractor)
                         {
