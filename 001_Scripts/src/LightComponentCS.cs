@@ -43,7 +43,7 @@ public class LightComponentCS : Template
   public override void Start()
   {
     // goId 5000 and parent 5000 are treated as "no object". Start stops early and the light keeps
-    // its defaults.
+    // its defaults; a priest light under parent 5000 is also deactivated.
     if (goId == 5000)
       return;
 
@@ -71,7 +71,11 @@ public class LightComponentCS : Template
     GameObject parentGO = GOList.GetGo(transform.GetParent());
 
     if (parentGO.goId == 5000)
+    {
+      if (IsOnPriest)
+        transform.isActive = false; //disable light, not parented to priest
       return;
+    }
 
     if (IsOnPriest)
     {
