@@ -13,7 +13,6 @@ public class Menu_CreditsAnimationYL : Template
 	private Transform[] m_TransformArray;
 	private Vector3[] m_OriginalPositions;
 	public Action m_End;
-	Vector3 m_OriPos = Vector3.ZERO;
 	bool start = false;
 	float m_ATimer = 0;
 
@@ -23,9 +22,6 @@ public class Menu_CreditsAnimationYL : Template
 
 	public override void Start()
 	{
-		// The rest position is taken from this object, not from the title, and the title snaps
-		// back to it whenever credits are not running.
-		m_OriPos = transform.position;
 	}
 
 	public override void Update()
@@ -55,7 +51,7 @@ public class Menu_CreditsAnimationYL : Template
 		}
 		else
 		{
-			m_CT.transform.position = m_OriPos;
+			m_CT.transform.position = transform.position + m_OriginalPositions[0];
 		}
 	}
 
@@ -150,7 +146,7 @@ public class Menu_CreditsAnimationYL : Template
 		else
 		{
 			start = false;
-			m_CT.transform.position = m_OriPos;
+			m_CT.transform.position = transform.position + m_OriginalPositions[0];
 			m_ATimer = 0;
 			AllCutOff(0);
 		}

@@ -137,6 +137,9 @@ public class MenuTests
     public void CreditsPlayTheCreditsTrackAndScrollTheTitleUntilBack()
     {
         Engine.LoadMap(Engine.MainMenuMap);
+        Engine.Frame();
+        // Until the credits run, the title stays on its panel, which the menu has moved off the title screen.
+        Assert.Equal(Level.Named("Credits").Position, Level.Named("CreditsTitle").Position);
         ToMainMenu();
         Click("MM_CreditsButton");
         Assert.Equal(1f, Music("/MenuMusic").Params["Credits"]);
