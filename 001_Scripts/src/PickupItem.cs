@@ -80,7 +80,9 @@ public class PickupItem : Template
 
     private void LandedStateUpdate()
     {
-        // mHealTarget is read here before the null check below, so a null target throws first.
+        // With no heal target there is nothing to home towards, so the pickup stays where it landed.
+        if (mHealTarget == null)
+            return;
         Vector3 healTargetPos = mHealTarget.transform.globalPosition;
         float sqrDist = Vector3.GetSquaredDistance(healTargetPos, transform.globalPosition);
         
