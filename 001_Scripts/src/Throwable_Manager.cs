@@ -48,7 +48,7 @@ public class Throwable_Manager : Template
 				dist.Normalize();
 				// angle between forward vector and ray to object
 				double theta = Math.Acos(Vector3.DotProduct(dir, dist) / (dir.GetMagnitude() * dist.GetMagnitude()));
-				if(theta <= arc)
+				if(theta * 180.0 / Math.PI <= arc)
 				{
 					float oomph = force;
 					Vector2 newPushForce;
