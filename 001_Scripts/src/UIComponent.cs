@@ -101,5 +101,6 @@ public class UIComponent : Template
         targetScaleVec.z = transform.scale.z;
 
         transform.position = finalPos;
+        transform.scale = targetScaleVec;
     }
 }
