@@ -10,7 +10,7 @@ public class ImpactVFX : Template
 
   public override void Start()
   {
-    Material.UpdateUniform(goId, 0, "effectBurn", 2);
+    Material.UpdateUniform(goId, 0, "effectBurn", 2f);
     // A fresh unseeded Random is created per instance. Impacts spawned in the same tick may share
     // a scale.
     Random rand = new Random();

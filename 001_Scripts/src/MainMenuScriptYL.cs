@@ -651,19 +651,19 @@ public class MainMenuYL : Template
 		}
 		float cut = 0.16f;
 		Material.UpdateUniform(m_a1.goId, 0, "cutoff", cut);
-		Material.UpdateUniform(m_a1.goId, 0, "burnAmt", 0);
+		Material.UpdateUniform(m_a1.goId, 0, "burnAmt", 0f);
 		Material.UpdateUniform(m_a2.goId, 0, "cutoff", cut);
-		Material.UpdateUniform(m_a2.goId, 0, "burnAmt", 0);
+		Material.UpdateUniform(m_a2.goId, 0, "burnAmt", 0f);
 		Material.UpdateUniform(m_a3.goId, 0, "cutoff", cut);
-		Material.UpdateUniform(m_a3.goId, 0, "burnAmt", 0);
+		Material.UpdateUniform(m_a3.goId, 0, "burnAmt", 0f);
 		Material.UpdateUniform(m_a5.goId, 0, "cutoff", cut);
-		Material.UpdateUniform(m_a5.goId, 0, "burnAmt", 0);
+		Material.UpdateUniform(m_a5.goId, 0, "burnAmt", 0f);
 		Material.UpdateUniform(m_a6.goId, 0, "cutoff", cut);
-		Material.UpdateUniform(m_a6.goId, 0, "burnAmt", 0);
+		Material.UpdateUniform(m_a6.goId, 0, "burnAmt", 0f);
 		Material.UpdateUniform(m_a7.goId, 0, "cutoff", cut);
-		Material.UpdateUniform(m_a7.goId, 0, "burnAmt", 0);
+		Material.UpdateUniform(m_a7.goId, 0, "burnAmt", 0f);
 		Material.UpdateUniform(m_a8.goId, 0, "cutoff", cut);
-		Material.UpdateUniform(m_a8.goId, 0, "burnAmt", 0);
+		Material.UpdateUniform(m_a8.goId, 0, "burnAmt", 0f);
 	}
 	
 

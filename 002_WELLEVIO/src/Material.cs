@@ -36,12 +36,12 @@ public class Material
     }
 
     /// <summary>
-    /// Despite the int argument, this overload calls the float internal call; the int converts
-    /// implicitly, and Internal_Material_UpdateUniformInt is never reached from here.
+    /// This overload passes the int argument to the int internal call,
+    /// Internal_Material_UpdateUniformInt.
     /// </summary>
     public static void UpdateUniform(uint e, int index, string name, int value)
     {
-        Internal_Material_UpdateUniform(e, index, name, value);
+        Internal_Material_UpdateUniformInt(e, index, name, value);
     }
 
     public static void UpdateUniform(uint e, int index, string name, Vector2 value)
