@@ -20,10 +20,10 @@ namespace WELLEVIO
         int lastFrameIndex;
 
         public AnimatedSprite(Texture2D texture)
-            : base(texture) { }
+            : this(new[] { texture }) { }
 
         public AnimatedSprite(TextureRegion2D texture)
-            : base(texture) { }
+            : this(new[] { texture }) { }
 
 
         /// <summary>
