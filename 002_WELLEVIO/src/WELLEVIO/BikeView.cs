@@ -41,8 +41,8 @@ namespace WELLEVIO
                 return;
             }
 			curve = curve * 0.6f + car.velocity.X * 0.036f + worldOffset;
-			// Caps only the rightward shift at 20; leftward values are left as they are.
-			curve = Math.Min(20, Math.Abs(curve) * Math.Sign(curve));
+			// Caps the shift at 20 on either side.
+			curve = Math.Min(20, Math.Abs(curve)) * Math.Sign(curve);
 			this.frontWheel.X += (curve - this.frontWheel.X) * ease;
 			// Rear parts move opposite to the front wheel so the bike looks turned.
 			this.rearWheel.X -= (this.rearWheel.X - -curve) * ease;
