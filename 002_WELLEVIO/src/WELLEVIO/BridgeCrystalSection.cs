@@ -11,7 +11,7 @@ namespace WELLEVIO
 		}
 		
 		/// <summary>
-		/// Builds a bridge ramp and lines crystals along the first half of it, either beside it or
+		/// Builds a bridge ramp and lines crystals along it, either beside it or
 		/// hidden on top.
 		/// </summary>
 		public override void Create ()
@@ -49,7 +49,7 @@ namespace WELLEVIO
 				// When the line is centred on the ramp, the second row is hidden too.
 				CrystalPickup crystal = hiddenX == 0 ? new HiddenCrystalPickup () : new CrystalPickup ();
 
-				world.AddEntity (crystal, new Vector3 (rampX + hiddenX, 0, Mathf.Round((startIndex + i) * track.SegmentLength)));
+				world.AddEntity (crystal, new Vector3 (rampX + hiddenX, 0, Mathf.Round((startIndex + (rampLength + 1) / 2 + i) * track.SegmentLength)));
 			}
 		}
 
