@@ -117,7 +117,8 @@ namespace WELLEVIO
             Boost = Math.Max(1f, strength);
             OnBoostStart();
             // The callback runs after StopBoost once the timer expires. Calling StartBoost again
-            // replaces the handle without stopping the earlier timer.
+            // stops the earlier timer before replacing the handle.
+            if (boostDelay != null) boostDelay.Stop();
             boostDelay = Utils.Delay(duration, () => { StopBoost(powerReset); callback(); });
         }
 
@@ -131,6 +132,7 @@ namespace WELLEVIO
                 vehicleView.StartBoostVFX();
             }
 
+            if (boostDelay != null) boostDelay.Stop();
             boostDelay = Utils.Delay(duration, () => StopBoost(powerReset));
         }
 
