@@ -115,6 +115,23 @@ public class MenuJobTests : GameTest
     }
 
     [Fact]
+    public void CharacterSelectTurnsOnASlowSwipeButNotOnAClick()
+    {
+        Click(Top, "playButton");
+        Show(() => Top is CharacterSelectScene);
+        var carousel = (CharacterCarousel)Field(Top, "carousel");
+        Run(1);
+        var v = Game.Instance.VirtualScreenDimensions;
+        Click(new Vector2(v.Width * 0.5f, v.Height * 0.3f)); // on the hero, off the buttons
+        Run(1);
+        Assert.Equal("catboy", carousel.SelectedCharacter);
+        // A slow swipe to the left, in moves of a few pixels, turns to the next hero.
+        Drag(new Vector2(v.Width * 0.6f, v.Height * 0.3f), new Vector2(v.Width * 0.4f, v.Height * 0.3f), 80);
+        Run(1);
+        Assert.Equal("owlette", carousel.SelectedCharacter);
+    }
+
+    [Fact]
     public void LevelSelectStartsTheClickedLevelAndEscapeGoesBackToCharacterSelectAlsoAfterTheSettings()
     {
         var g = Game.Instance;

@@ -47,6 +47,7 @@ namespace WELLEVIO {
         private bool animating;
 
         private Vector2 lastTouch;
+        private Vector2 pressTouch;
 
         public Carousel(int spacing = 300, bool wrap = true) {
 
@@ -294,6 +295,7 @@ namespace WELLEVIO {
                 return;
 
             dragging = true;
+            pressTouch = e.Global;
 
         }
 
@@ -304,10 +306,9 @@ namespace WELLEVIO {
 
             dragging = false;
 
-            // Compares the release point with the last move position, not with the press point. A
-            // swipe is only seen if the final move differs from the release by more than 10
-            // pixels, and right means Previous.
-            var distance = e.Global.X - lastTouch.X;
+            // Compares the release point with the press point. A swipe is seen if the release
+            // differs from the press by more than 10 pixels, and right means Previous.
+            var distance = e.Global.X - pressTouch.X;
 
             if (distance > 10) {
                 Previous();
