@@ -27,9 +27,9 @@ namespace WELLEVIO
 			}
 			// Each frame moves the wheel toward spacing * snapIndex by a fraction set by ease and
 			// deltaTime; dragging suspends this so the finger keeps control.
-			if (animateScroll && !dragging && xPos - (spacing * snapIndex) * ease * deltaTime != 0)
+			if (animateScroll && !dragging && (xPos - (spacing * snapIndex)) * ease * deltaTime != 0)
 			{
-				Scroll(xPos - (spacing * snapIndex) * ease * deltaTime);
+				Scroll((xPos - (spacing * snapIndex)) * ease * deltaTime);
 			}
 			tweener.Update(deltaTime);
 
