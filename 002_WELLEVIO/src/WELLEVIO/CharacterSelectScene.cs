@@ -145,6 +145,8 @@ namespace WELLEVIO
 
             playButton.Enabled = true;
             settingsButton.Enabled = true;
+            nextButton.Enabled = true;
+            previousButton.Enabled = true;
 
             // Cleared after 0.2s; Update returns early until then.
             blockKeyInput = true;
