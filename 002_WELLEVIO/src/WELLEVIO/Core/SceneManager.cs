@@ -248,11 +248,10 @@ namespace WELLEVIO.Core
 
             if (sceneStack.Count > 0)
             {
-                // The top scene updates every frame; a top scene with alwaysUpdate set updates
-                // twice.
+                // The top scene updates once every frame, whether or not alwaysUpdate is set.
                 TopScene.Update(deltaTime);
                 // The Scene needs to be updated even though it's not on top.
-                for (int i = 0; i < sceneStack.Count; i++)
+                for (int i = 0; i < sceneStack.Count - 1; i++)
                 {
                     if (sceneStack[i].alwaysUpdate)
                     {
