@@ -16,9 +16,8 @@ namespace WELLEVIO
 			int delay = 80;
 			int h = 4;
 			int w = 10;
-			// This is half of the section's end index, not the centre of the section, so for start
-			// 100 and length 20 it is segment 59, before the section begins.
-			float middle = Mathf.Round ((startIndex + length)*0.5f) - 1;
+			// The centre of the section: for start 100 and length 20 it is segment 109.
+			float middle = startIndex + Mathf.Round (length*0.5f) - 1;
 			for (int y = 0; y < h; y++)
 			{
 				for (int x = 0; x < w; x++)
