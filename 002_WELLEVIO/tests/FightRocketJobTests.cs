@@ -59,6 +59,8 @@ public class FightRocketJobTests : GameTest
         Until(() => Top is FightModeScene, 60, 0.1f);
         var fight = (FightModeScene)Top;
         var world = (RaceWorld)Field(fight, "world");
+        var lives = (Sprite[])Field(((Hud)Field(fight, "hud")).LifeMeter, "lifeIcons");
+        var on = lives[0].TextureRegion;
 
         // Into the orbs until the duel, then into the villain's rocks, never firing.
         Play(fight, 0.05f, player => ((string)Field(fight, "state") == FightModeScene.STATE_DUEL
@@ -66,6 +68,7 @@ public class FightRocketJobTests : GameTest
             : player.FindNearestPickup(2500), false));
 
         Assert.Equal(0, ((Player)Field(fight, "player")).health);
+        Assert.All(lives, icon => Assert.NotSame(on, icon.TextureRegion)); // each hit turned one life off
         Assert.Equal(FightModeScene.STATE_LOSE, Field(fight, "state"));
         Assert.Equal(Villain.STATE_WIN, Field(Field(fight, "villain"), "state"));
     }

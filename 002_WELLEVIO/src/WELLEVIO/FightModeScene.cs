@@ -84,9 +84,8 @@ namespace WELLEVIO
 
 			player.Signals.lifeLost.Add((sender, e) =>
 				{
-					// The life meter is updated only while in duel; the post-decrement passes the
-					// health value from before it drops.
-					if (state == STATE_DUEL) { hud.LifeMeter.SetLives(player.health--); };
+					// Only in duel a hit costs one health; the meter then shows the health left.
+					if (state == STATE_DUEL) { hud.LifeMeter.SetLives(--player.health); };
 				});
 
 			endFlags[0].Visible = false;
