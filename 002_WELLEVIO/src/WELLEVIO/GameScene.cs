@@ -678,7 +678,24 @@ namespace WELLEVIO
 						// run here instead.
 						raceStarted = true;
 						Begin();
+
+						if (player.engineSFX != null)
+						{
+							player.engineSFX.Resume();
+						}
+
+						if (player.offRoadSFX != null)
+						{
+							player.offRoadSFX.Resume();
+						}
+
 						isPaused = false;
+						player.OnResume();
+
+						if (hud.PowerBar.ChargeDelay != null)
+						{
+							hud.PowerBar.ChargeDelay.Paused = false;
+						}
 					}
 				});
 			}
@@ -1471,7 +1488,7 @@ namespace WELLEVIO
 						// Fades through a separate value so the tween never touches a destroyed
 						// label.
 						var outro = new TweenableValue(1);
-							Tweener.TweenTo(outro, a => a.value, 0, 240)
+							messageTweenA = Tweener.TweenTo(outro, a => a.value, 0, 240)
 								.OnUpdate(()=>
 								{
 									if (messageLabel != null)
