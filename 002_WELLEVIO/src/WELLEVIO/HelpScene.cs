@@ -39,7 +39,8 @@ namespace WELLEVIO
 				assets.GetTextureRegion ("ui_panel_help_bottom")
 			});
 			panel.SetPosition (virtualWidth * 0.5f, virtualHeight * 0.5f);
-			// Anchor x is 0, so the panel's left edge sits at screen centre, not its middle.
+			// SlicePanel centres its slices on x itself and reads only the y anchor, so the panel's
+			// middle sits at screen centre.
 			panel.SetAnchor (0f, 0.5f);
 			panel.SetHeight (620);
 			panel.Visible = false;
