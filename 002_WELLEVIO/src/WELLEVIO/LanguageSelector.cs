@@ -170,9 +170,10 @@ namespace WELLEVIO
         {
             Vector2 local = e.Local;
 
-            // Maps the release point to a row, e.g. local Y 120 / 54 floors to row 2, clamped to
-            // the valid range. Only the view closes; the language itself is not saved here.
-            int index = (int)Math.Max(0, Math.Min(languages.Length - 1, Math.Floor(local.Y / optionSpacing)));
+            // Maps the release point, less the content's scroll offset, to a row, e.g. unscrolled
+            // local Y 120 / 54 floors to row 2, clamped to the valid range. Only the view closes;
+            // the language itself is not saved here.
+            int index = (int)Math.Max(0, Math.Min(languages.Length - 1, Math.Floor((local.Y - scrollView.Content.Y) / optionSpacing)));
             Close(index);
         }
 
