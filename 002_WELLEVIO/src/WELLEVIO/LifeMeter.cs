@@ -52,7 +52,7 @@ namespace WELLEVIO
         public void ResetLives()
         {
             WELLEVIO.Core.AssetManager assets = Game.Instance.Assets;
-            TextureRegion2D frame = assets.GetTextureRegion(racerType + "_life_icon_off_0");
+            TextureRegion2D frame = assets.GetTextureRegion(racerType + "_life_icon_0");
 
             for (int i = 0; i < lifeIcons.Length; i++)
             {
