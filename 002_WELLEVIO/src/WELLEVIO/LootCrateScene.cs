@@ -106,6 +106,7 @@ namespace WELLEVIO
 			AddChild(particleLayer);
 
 			crate = new LootCrate();
+			AddChild(crate);
 
 			rewardWheel = new Spine(Game.Instance.Assets.GetSpineData("reward_wheel"));
 			rewardWheel.State.SetAnimation(0, "reward_wheel", false);
