@@ -85,13 +85,23 @@ namespace WELLEVIO
 
 		public override void Lose()
 		{
-			// Does not stop fireDelay; attacks carry on unless canAttack is checked elsewhere.
+			// Stops any pending attack so the lose animation is not replaced.
+			if (this.fireDelay != null)
+			{
+				this.fireDelay.Stop();
+				this.fireDelay = null;
+			}
 			this.canAttack = false;
 			this.Spine.State.SetAnimation(0, "lose", true);
 		}
 
 		public override void End(Action callback, bool win)
 		{
+			if (this.fireDelay != null)
+			{
+				this.fireDelay.Stop();
+				this.fireDelay = null;
+			}
 			// Gravity is switched off so the tweened exit is not fought.
 			this.villain.falling = false;
 			if (win)
