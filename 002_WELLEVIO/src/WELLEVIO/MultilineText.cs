@@ -115,8 +115,8 @@ namespace WELLEVIO
         }
 
         /// <summary>
-        /// Rebuilds all children; only centred text with line breaks produces new lines here, so
-        /// other text leaves the container empty.
+        /// Rebuilds all children; centred text with line breaks produces one child per line, and
+        /// other text becomes a single Text child.
         /// </summary>
         public void SetText(string text)
         {
@@ -138,11 +138,20 @@ namespace WELLEVIO
                     var splitText = splits[i];
                     var t = new Text(splitText, Style);
                     t.SetText(splitText);
+                    t.SetAnchor(0.5f);
                     t.Y = t.Height * i;
 
                     AddChild(t);
                     lines.Add(t);
                 }
+            }
+            else
+            {
+                var t = new Text(this.text, Style);
+                t.SetAnchor(_anchor);
+
+                AddChild(t);
+                lines.Add(t);
             }
         }
 
