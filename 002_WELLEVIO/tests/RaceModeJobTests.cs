@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using WELLEVIO;
@@ -86,6 +87,34 @@ public class RaceModeJobTests : GameTest
         Assert.Equal(3, Field(chase, "chaseCount"));
         Assert.Equal(0, Field(chase, "villainLife")); // each of the three blasts hit
         Assert.Equal(Villain.STATE_END, Field(chase.villain, "state"));
+    }
+
+    [Fact]
+    public void BarrierGridsAndBridgeCrystalsLieInsideTheirOwnSectionEachOnItsOwnSpot()
+    {
+        var world = PlainWorld();
+        var track = (Track)world.Track;
+        var seed = new Seed("level8");
+        foreach (var section in new Section[] {
+            new OrbBarrier(100, 20, world, track, seed),
+            new CrystalBarrier(130, 20, world, track, seed),
+            new BridgeCrystalSection(160, 20, world, track, seed) })
+        {
+            int start = (int)Field(section, "startIndex"), before = world.Entities.Count;
+            section.Create();
+            var placed = world.Entities.Skip(before).ToList();
+            Assert.All(placed, e => Assert.InRange(e.WorldZ, start * track.SegmentLength, (start + 20) * track.SegmentLength));
+            Assert.Equal(placed.Count, placed.Select(e => e.WorldPosition).Distinct().Count());
+        }
+    }
+
+    // A generated road of 200 plain segments, with nothing on it.
+    static RaceWorld PlainWorld()
+    {
+        var track = new Track(null);
+        var world = new RaceWorld(1664, 768, track);
+        track.GenerateTrack(new[] { TextureRegion2D.White }, new[] { TextureRegion2D.White });
+        return world;
     }
 
     /// <summary>

@@ -19,8 +19,8 @@ namespace WELLEVIO
              int d = 80;
              int rows = 4;
             int columns = 10;
-            // Half of startIndex plus length, minus one, not the middle of the section itself.
-            float i = Mathf.Round((startIndex + length) * 0.5f) - 1;
+            // Middle of the section itself, minus one.
+            float i = Mathf.Round(startIndex + length * 0.5f) - 1;
 
             for (int k = 0; k < rows; k++)
             {
