@@ -260,6 +260,7 @@ namespace WELLEVIO
 
 			Vector2 p = robot.Position;
 			robot.Y += 400.0f;
+			robot.Visible = true;
 			// The robot's open animation starts only after it lands back at its resting spot, 400
 			// below which it was moved to begin.
 			Tweener.TweenTo (robot, a => a.Position, p, 440.0f, 580.0f).Easing (EasingFunctions.BackOut).OnEnd (() => {
@@ -313,6 +314,7 @@ namespace WELLEVIO
 			// overlay and panel tweens, so the next scene starts only when the menu is gone.
 			Tweener.TweenTo (robot, a => a.Position, p, 200.0f, 140.0f).Easing (EasingFunctions.BackIn).OnEnd (() => {
 				robot.Visible = false;
+				robot.Y -= 400.0f;
 
 				if (callback != null) {
 					callback (this);
