@@ -90,6 +90,28 @@ public class RaceModeJobTests : GameTest
     }
 
     [Fact]
+    public void AnObstacleHitFlashesTheImpactWhichThenGoes()
+    {
+        Game.Instance.Common.save.raceTutorialComplete = true;
+        Game.Instance.App.LoadLevel(7); // it opens with obstacles
+        Until(() => Top is RaceModeScene && (bool)Field(Top, "raceStarted"), 60, 0.1f);
+        var player = (Player)Field(Top, "player");
+        var impact = (AnimatedSprite)Field(player, "bumpVFX");
+        Assert.False(impact.Visible);
+
+        // Into the obstacles until one is hit; the impact plays once and hides.
+        Until(() =>
+        {
+            var target = player.FindNearestObstacle(2500);
+            Keyboard(player, target == null ? 0 : Math.Sign(target.WorldX - player.WorldX), false);
+            return impact.Visible;
+        }, 120, 0.05f);
+        Keyboard(player, 0, false);
+        Run(0.5f);
+        Assert.False(impact.Visible);
+    }
+
+    [Fact]
     public void BarrierGridsAndBridgeCrystalsLieInsideTheirOwnSectionEachOnItsOwnSpot()
     {
         var world = PlainWorld();

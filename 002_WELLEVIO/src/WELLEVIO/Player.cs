@@ -130,6 +130,7 @@ namespace WELLEVIO
 			engineSFX.Pause();
 			
 			bumpVFX = CreateBumpVFXAnimation();
+			bumpVFX.Visible = false;
 			AddChild(bumpVFX);
 
 			leftBumpVFX = CreateSideBumpVFX();
@@ -522,8 +523,12 @@ namespace WELLEVIO
 				}
 				Audio.PlayOneShot("sfx_hit_fizzleball_00");
 
-				// A new infected loop starts on every hit, even while the effect from an earlier
-				// hit still runs.
+				// Every hit starts a new infected loop, stopping the one from an earlier hit whose
+				// effect still runs.
+				if (infectedLoopSFX != null)
+				{
+					infectedLoopSFX.Stop();
+				}
 				infectedLoopSFX = Audio.PlaySound("sfx_fizzle_ball_infected_loop_00", true);
 
 				// While the effect is active, further hits do not restart the animation or its
@@ -546,6 +551,7 @@ namespace WELLEVIO
 						if (infectedLoopSFX != null)
 						{
 							infectedLoopSFX.Stop();
+							infectedLoopSFX = null;
 						}
 					});
 				}
@@ -556,12 +562,16 @@ namespace WELLEVIO
 
 				var obstacle = (Obstacle) entityA;
 				
-				bumpVFX.Visible = true;
-				bumpVFX.SetPosition(Mathf.RandomInt(-40, 0), Mathf.RandomInt(-40, 40));
+				if (!bumpVFX.Visible)
+				{
+					bumpVFX.Visible = true;
+					bumpVFX.SetPosition(Mathf.RandomInt(-40, 0), Mathf.RandomInt(-40, 40));
+					bumpVFX.GotoAndPlay(0);
 
-				bumpVFX.Signals.animationComplete.Once((o, e) => {
-					bumpVFX.Visible = false;
-				});
+					bumpVFX.Signals.animationComplete.Once((o, e) => {
+						bumpVFX.Visible = false;
+					});
+				}
 
 				// Each obstacle plays its hit sound and may play pain VO only once.
 				if (!obstacle.playedSFX) {
