@@ -1,7 +1,7 @@
 namespace WELLEVIO
 {
     /// <summary>
-    /// Like ObstacleSection, but with pop-up cages whose Y is raised by the sprite height.
+    /// Like ObstacleSection, but with pop-up cages whose view starts lowered by its height.
     /// </summary>
     public class PopupObstacleSection : Section
     {
@@ -22,7 +22,7 @@ namespace WELLEVIO
                 popup.View.SetAnchor(0.5f, 1f);
                 popup.View.SetScale(2);
                 // Must follow SetScale so Height is the scaled value.
-                popup.Y = popup.View.Height;
+                popup.View.Y = popup.View.Height;
                 popup.AddChild(popup.View);
                 popup.InitCrystalEmitter();
 
