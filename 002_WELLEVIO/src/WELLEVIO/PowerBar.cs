@@ -324,17 +324,23 @@ namespace WELLEVIO
         }
 
         /// <summary>
-        /// Hides every bar directly before setting Charge to 0, so the toggle loop in the setter
-        /// then turns the lit range back on; the icon is reset afterwards.
+        /// Stops any pending drain step, sets Charge to 0 so the toggle loop in the setter turns
+        /// the lit range off, then hides every bar directly; the icon is reset afterwards.
         /// </summary>
         public void Reset ()
         {
+            if (ChargeDelay != null) {
+                ChargeDelay.Stop();
+                ChargeDelay = null;
+            }
+
+            Charge = 0;
+
             for (int i = 0; i < MaxCharge; i++) {
                 chargeBarsArray[i].Visible = false;
                 powerBarsArray[i].Visible = false;
             }
 
-            Charge = 0;
             icon.TextureRegion = iconEmptyTexture;
         }
 
