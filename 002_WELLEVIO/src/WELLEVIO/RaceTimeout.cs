@@ -18,7 +18,7 @@ namespace WELLEVIO
                 _paused = value;
                 
                 // Pausing stops the idle loop; unpausing starts a new looping instance only if one
-                // existed, so it stays silent before Start and after Reset.
+                // existed, so it stays silent before Start, after Reset and after the countdown.
                 if(_paused == true){
                     if(idleSFX != null){
                         idleSFX.Stop();
@@ -104,6 +104,7 @@ namespace WELLEVIO
                                     Audio.PlayOneShot(raceSoundName);
                                     Audio.PlayOneShot("sfx_pjrobot_reaction_gogo_00");
                                     idleSFX.Stop();
+                                    idleSFX = null;
                                     callback();
                                 });
                         }
