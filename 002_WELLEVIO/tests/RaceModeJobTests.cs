@@ -130,6 +130,18 @@ public class RaceModeJobTests : GameTest
         }
     }
 
+    [Fact]
+    public void AnEntityFlaggedForDestructionInViewLeavesTheWorld()
+    {
+        var world = PlainWorld();
+        var rock = world.AddEntity(new Rock { Collides = true }, new Vector3(0, 0, 1000), true);
+        rock.DestroyNextFrame = true;
+        world.Update(0.05f);
+        Assert.DoesNotContain(rock, world.Entities);
+        Assert.DoesNotContain(rock, world.DynamicEntities);
+        Assert.DoesNotContain(rock, rock.CurrentSegment.Collidables);
+    }
+
     // A generated road of 200 plain segments, with nothing on it.
     static RaceWorld PlainWorld()
     {

@@ -237,8 +237,8 @@ namespace WELLEVIO
                     RaceEntity entity = currentSegment.Entities[k];
 
 
-                    // Entities flagged for destruction are collected and skipped this frame.
-                    // GarbageEntities is only filled here.
+                    // Entities flagged for destruction are skipped and collected here, then
+                    // removed from the world once all segments are done.
                     if (entity.DestroyNextFrame)
                     {
                         GarbageEntities.Add(entity);
@@ -273,6 +273,8 @@ namespace WELLEVIO
                 segmentOffsetX += segmentOffsetYDX;
                 segmentOffsetYDX += currentSegment.Curve;
             }
+            for (int g = 0; g < GarbageEntities.Count; ++g) { RemoveEntity(GarbageEntities[g]); }
+            GarbageEntities.Clear();
         }
 
         public void UpdateEntities(float deltaTime)
