@@ -79,9 +79,9 @@ namespace WELLEVIO
 						if (entity is PowerPickup) {
 							Vector3 diff = new Vector3 (entity.WorldPosition.X - WorldPosition.X, entity.WorldPosition.Y - WorldPosition.Y, entity.CameraZ - CameraZ);
 
-							// diff.Z is compared unsquared against pickupDistance squared,
-							// 2,560,000. The nearest pickup by full squared distance wins.
-							if (diff.Z < pickupDistance * pickupDistance && diff.LengthSquared () < minDist) {
+							// Only pickups ahead and within pickupDistance along Z count.
+							// The nearest pickup by full squared distance wins.
+							if (diff.Z >= 0f && diff.Z < pickupDistance && diff.LengthSquared () < minDist) {
 								minDist = diff.LengthSquared ();
 								targetPickup = entity;
 								arriveX = entity.WorldPosition.X;
@@ -108,8 +108,8 @@ namespace WELLEVIO
 				UpdateMaxSpeed (deltaTime);
 				break;
 			case STATE_SEEK:
-				// The pickup is now behind the car, so seeking it is dropped.
-				if (targetPickup != null && targetPickup.CameraZ - CameraZ < 0f) {
+				// No pickup was found, or it is now behind the car, so seeking is dropped.
+				if (targetPickup == null || targetPickup.CameraZ - CameraZ < 0f) {
 					SetState (STATE_DEFAULT);
 				}
 
