@@ -269,10 +269,16 @@ namespace WELLEVIO
         }
 
         /// <summary>
-        /// canAttack and fireDelay are left as they are here.
+        /// canAttack is cleared and fireDelay is stopped here.
         /// </summary>
         public void End()
         {
+            if (fireDelay != null)
+            {
+                fireDelay.Stop();
+                fireDelay = null;
+            }
+            canAttack = false;
            if(engineSFX != null) engineSFX.Stop();
             wheelFrontLeft.Stop();
             wheelFrontRight.Stop();
