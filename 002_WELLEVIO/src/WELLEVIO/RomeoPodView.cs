@@ -121,9 +121,9 @@ namespace WELLEVIO
             canAttack = false;
             Spine.State.SetAnimation(0, "defeated", false);
             // After a 600 ms delay the view rises 8400 and the villain moves 4000 further in depth
-            // over 4 s. The callback is never called here.
+            // over 4 s. The callback is called once both tweens have finished.
             tweener.TweenTo(this, a => a.Y, -8400, 4000, 600).Easing(EasingFunctions.CubicInOut);
-            tweener.TweenTo(villain, a => a.WorldZ, villain.WorldZ + 4000, 4000, 600).Easing(EasingFunctions.CubicInOut);
+            tweener.TweenTo(villain, a => a.WorldZ, villain.WorldZ + 4000, 4000, 600).Easing(EasingFunctions.CubicInOut).OnEnd(() => callback());
         }
 
         public override void End()
