@@ -147,8 +147,7 @@ namespace WELLEVIO
 		{
 			if (!this.wrap)
 			{
-				// Without wrapping, Next or Previous can step past either end; clamping here pulls
-				// the target back.
+				// Without wrapping, the target is held between the first and last slot.
 				this.snapIndex = Mathf.Clamp(this.snapIndex, 0, this.options.Length - 1);
 			}
 
@@ -245,6 +244,10 @@ namespace WELLEVIO
 
 			// Only the target moves here; Update then eases the wheel toward it.
 			this.snapIndex += 1;
+			if (!this.wrap)
+			{
+				this.snapIndex = Mathf.Clamp(this.snapIndex, 0, this.options.Length - 1);
+			}
 			currentIndex = this.snapIndex;
 			currentIndex %= length;
 			if (currentIndex < 0)
@@ -279,6 +282,10 @@ namespace WELLEVIO
 			}
 
 			this.snapIndex -= 1;
+			if (!this.wrap)
+			{
+				this.snapIndex = Mathf.Clamp(this.snapIndex, 0, this.options.Length - 1);
+			}
 			currentIndex = this.snapIndex;
 			currentIndex %= length;
 			if (currentIndex < 0)
