@@ -274,6 +274,8 @@ namespace WELLEVIO
         public override void AnimateIn(AnimateDelegate callback = null)
         {
             this.overlay.Alpha = 0.0F;
+            this.policyButton.Alpha = 1F;
+            this.policyButton.Visible = true;
             this.Tweener.TweenTo(this.overlay, (Sprite a) => a.Alpha, 0.8F, 240, 340).Easing(EasingFunctions.QuadraticInOut).OnBegin(delegate
             {
                 this.overlay.Visible = true;
@@ -333,9 +335,11 @@ namespace WELLEVIO
             });
             // The callback is chained to the end of the panel tween, so the caller's scene change
             // happens only once the panel has shrunk away.
+            Vector2 panelScale = this.panel.Scale;
             this.Tweener.TweenTo(this.panel, (SlicePanel a) => a.Scale, default(Vector2), 240, 0).Easing(EasingFunctions.BackIn).OnEnd(delegate
             {
                 this.panel.Visible = false;
+                this.panel.Scale = panelScale;
                 if (callback != null)
                 {
                     callback(this);
