@@ -85,7 +85,7 @@ namespace WELLEVIO
         public void UpdateCliffLayer(float dx)
         {
             Container c = cliff;
-            List<Node> nList = c.Children;
+            List<Node> nList = new List<Node>(c.Children);
             for (int i = 0; i < nList.Count; i++)
             {
                 Sprite n = (Sprite)nList[i];
