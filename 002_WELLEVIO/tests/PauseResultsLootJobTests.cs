@@ -163,6 +163,15 @@ public class PauseResultsLootJobTests : GameTest
         }
         Assert.Equal(new[] { "owlette", "gekko", "catboy" }, shown);
         Run(0.5f);
+        // Up to the home and settings row, one press of Right moves to settings, and Enter opens them.
+        Tap(Keys.Up);
+        Tap(Keys.Right);
+        Tap(Keys.Enter);
+        WaitFor<SettingsScene>();
+        Run(1);
+        Tap(Keys.Back);
+        Assert.Same(upgrade, WaitFor<UpgradeScene>());
+        Run(0.5f);
         string chosen = ((CharacterCarousel)Field(upgrade, "carousel")).SelectedCharacter;
         Click(upgrade, "playButton");
         // Level 1 isn't a menu level: play goes straight on to level 2 with the chosen hero.

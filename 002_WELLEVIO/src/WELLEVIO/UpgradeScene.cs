@@ -261,15 +261,15 @@ namespace WELLEVIO
                 ButtonLayerIndex--;
             }
 
-            // Left and right act every frame the key is held on layer 0; on other layers they need
-            // the key held over two frames.
+            // Left and right act every frame the key is held on layer 0; on other layers they act
+            // once per press.
             if (keyboardState.IsKeyDown(Keys.Left) && upgradesComplete)
             {
                 if (ButtonLayerIndex == 0 )
                 {
                     OnPreviousButtonClick(new Object(), new EventArgs());
                 }
-                else if (lastKeyboardState.IsKeyDown(Keys.Left))
+                else if (lastKeyboardState.IsKeyUp(Keys.Left))
                 {
                     ButtonIndex--;
                 }
@@ -281,7 +281,7 @@ namespace WELLEVIO
                 {
                     OnNextButtonClick(new Object(), new EventArgs());
                 }
-				else if (lastKeyboardState.IsKeyDown(Keys.Right))
+				else if (lastKeyboardState.IsKeyUp(Keys.Right))
 				{
 					ButtonIndex++;
 				}
