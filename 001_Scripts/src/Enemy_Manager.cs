@@ -398,12 +398,11 @@ public class Enemy_Manager : Template
             if (dist <= radius)
             {
                 enemy.DealDamage(1);
-                // Despite its name, invmag holds the distance itself. The push vector is divided
-                // by it, so the result has length about force in the XY plane. An enemy exactly at
-                // the origin makes it divide by zero.
-                float invmag = (origin - enemy.transform.globalPosition).GetMagnitude();   //Player - Enemy to get direction           
+                // The push vector is divided by the distance, so the result has length about force
+                // in the XY plane. An enemy exactly at the origin makes it divide by zero.
+                float distance = (origin - enemy.transform.globalPosition).GetMagnitude();   //Player - Enemy to get direction           
                 Vector3 push = enemy.transform.globalPosition - origin;
-                Vector2 newPush = new Vector2(push.x, push.y) * force * 1f / invmag;  //Push enemies away from origin lol.
+                Vector2 newPush = new Vector2(push.x, push.y) * force * 1f / distance;  //Push enemies away from origin lol.
                 enemy.ThrowWithForce(ref newPush);
             }
         }

@@ -15,11 +15,11 @@ namespace WELLEVIO
         public override void Create()
         {
             int rampOffet = 0;
-            // Despite its name this is the lateral ramp offset, within 80% of RoadWidth.
-            int rampLength = seed.RandomInt(startIndex * 0.456353f, (int)(-track.RoadWidth * 0.8f), (int)(track.RoadWidth * 0.8f));
+            // The lateral ramp offset, within 80% of RoadWidth.
+            int rampX = seed.RandomInt(startIndex * 0.456353f, (int)(-track.RoadWidth * 0.8f), (int)(track.RoadWidth * 0.8f));
             // Sections shorter than four segments get a ramp of their full length.
             int currentRampLength = length - rampOffet < 4 ? length - rampOffet : 4;
-            track.AddRamp(rampLength, startIndex + rampOffet, startIndex + rampOffet + currentRampLength, 120, 99999, RampScale);
+            track.AddRamp(rampX, startIndex + rampOffet, startIndex + rampOffet + currentRampLength, 120, 99999, RampScale);
         }
 
         public override bool IsValid(int sectionIndex, string lastSectionType)
