@@ -274,7 +274,7 @@ public class Component_Enemy: Template
         UpdateStateMachine();
         // The burn uniform starts at 10; DeadStateUpdate lerps it down toward -6 to dissolve the
         // body.
-        Material.UpdateUniform(mChildAnimator.goId, 0, "effectBurn", (float)10.0f);
+        Material.UpdateUniform(mChildAnimator.goId, 0, "effectBurn", 10.0f);
         SpawnDialogue();
         // Both timers start full so the comfort and suspicious countdowns begin from their
         // maximums.

@@ -210,7 +210,7 @@ public class PlayerControllerComponent : Template
 		else if (PropHeld.HasComponent<Component_Throwable>())
 		{
 			Render.SetHighlightColor(PropHeld.goId, highlightHeldColor);
-			Render.SetHighlightIntensity(PropHeld.goId, (0.5f + (float)Math.Cos((double)(timer * 4.0f)) / 4.0f) * 0.75f);
+			Render.SetHighlightIntensity(PropHeld.goId, (0.5f + (float)Math.Cos(timer * 4.0f) / 4.0f) * 0.75f);
 		}
 
 		if (control && Input.GetKeyDown(Input.KeyCode.E) && HoldingObject && !GrabbingObject)

@@ -105,8 +105,8 @@ internal class Projectile : Template
         float oriMag;
         oriMag = new Vector2(totalVec).GetMagnitude();
         float deg = MathHelper.AngleDeg(totalVec, new Vector3(1, 0, 0));
-        // Degrees to radians, for example 90 deg times 0.017453292 gives about 1.5708.
-        float rad = deg * 0.017453292f;
+        // Degrees to radians, for example 90 deg gives about 1.5708.
+        float rad = deg * MathHelper.DegToRad;
         // The arm is placed on an ellipse of radius 1.2 around oriPos, squashed to 0.75 on y, so
         // at 90 deg it sits 0.9 above the start.
         transform.position = oriPos + new Vector3(1.2f * (float)System.Math.Cos(rad), 1.2f * (float)System.Math.Sin(rad) * 0.75f, 0);

@@ -37,7 +37,7 @@ namespace WELLEVIO
             {
                 // Runs of twenty segments cycle by four: dir is 0 for i 0-19 and 1 for 20-79, then
                 // repeats, so pickups sit at centre or shifted 110 right.
-                int dir = (int)Math.Sign(Math.Floor(i / (n * 2.0f) % 4));
+                int dir = Math.Sign(Math.Floor(i / (n * 2.0f) % 4));
                 // Only odd ten-segment blocks get pickups, so i 10-19 are filled and 20-29 left
                 // empty.
                 if (Mathf.Floor(i / n) % 2 != 0)
@@ -63,7 +63,7 @@ namespace WELLEVIO
             int count = 0;
             for (int i = startIndex; i < startIndex + length; i ++)
             {
-                int dir = (int)Math.Sign(Math.Floor(i / (n * 2.0f) % 4));
+                int dir = Math.Sign(Math.Floor(i / (n * 2.0f) % 4));
                 if (Mathf.Floor(i / n) % 2 != 0)
                 {
                     // Alternates visible and hidden pickups; count rises on every segment, also

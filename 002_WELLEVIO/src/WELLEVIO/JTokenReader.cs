@@ -1,5 +1,3 @@
-using System.IO;
-
 using Microsoft.Xna.Framework.Content;
 
 using Newtonsoft.Json.Linq;
@@ -12,7 +10,7 @@ namespace WELLEVIO
         {
             // The content stores the JSON as one length-prefixed string, read with the plain
             // BinaryReader method and parsed whole.
-            var s = ((BinaryReader)reader).ReadString();
+            var s = reader.ReadString();
             return JToken.Parse(s);
         }
     }

@@ -126,7 +126,7 @@ namespace WELLEVIO
 
                 // Section lengths are exact multiples of SegmentLength, so this division already
                 // gives a whole number of segments.
-                int sectionSegmentLength = (int)Mathf.RoundToInt( sectionLengths[sectionIndex] / SegmentLength );
+                int sectionSegmentLength = Mathf.RoundToInt( sectionLengths[sectionIndex] / SegmentLength );
 
                 Section section = null;
                 Section subSection = null;

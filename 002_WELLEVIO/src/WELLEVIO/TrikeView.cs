@@ -66,7 +66,7 @@ namespace WELLEVIO
 
             // The front wheel is never higher than -30, and it only drops further as the slope
             // grows past -1250.
-            frontWheel.Y = (float)Math.Min(-30, -20 - slope * 0.008f);
+            frontWheel.Y = Math.Min(-30, -20 - slope * 0.008f);
             rearWheel.Y = slope * 0.006f;
             rear.Y = slope * 0.002f;
             mudGuard.Y = slope * 0.002f;
