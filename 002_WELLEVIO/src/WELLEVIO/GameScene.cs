@@ -652,50 +652,30 @@ namespace WELLEVIO
 			{
 				raceIntro.Start(() =>
 				{
-					if (raceStarted)
-					{
-						if (player.engineSFX != null)
-						{
-							player.engineSFX.Resume();
-						}
-
-						if (player.offRoadSFX != null)
-						{
-							player.offRoadSFX.Resume();
-						}
-
-						isPaused = false;
-						player.OnResume();
-
-						if (hud.PowerBar.ChargeDelay != null)
-						{
-							hud.PowerBar.ChargeDelay.Paused = false;
-						}
-					}
-					else
+					if (!raceStarted)
 					{
 						// Pausing before the countdown finished means Begin never ran, so it is
 						// run here instead.
 						raceStarted = true;
 						Begin();
+					}
 
-						if (player.engineSFX != null)
-						{
-							player.engineSFX.Resume();
-						}
+					if (player.engineSFX != null)
+					{
+						player.engineSFX.Resume();
+					}
 
-						if (player.offRoadSFX != null)
-						{
-							player.offRoadSFX.Resume();
-						}
+					if (player.offRoadSFX != null)
+					{
+						player.offRoadSFX.Resume();
+					}
 
-						isPaused = false;
-						player.OnResume();
+					isPaused = false;
+					player.OnResume();
 
-						if (hud.PowerBar.ChargeDelay != null)
-						{
-							hud.PowerBar.ChargeDelay.Paused = false;
-						}
+					if (hud.PowerBar.ChargeDelay != null)
+					{
+						hud.PowerBar.ChargeDelay.Paused = false;
 					}
 				});
 			}
