@@ -161,8 +161,7 @@ namespace WELLEVIO
 					gameScene.Resume();
 				}
 				Game.Instance.Scene.RemoveScene(1);
-				// Back pauses again, as after Back's own resume below (else it would still resume
-				// and remove the game scene itself).
+				// Back pauses again (else it would still resume and remove the game scene itself).
 				Game.Instance.BackAction = delegate ()
 				{
 					if (gameScene != null)
@@ -181,20 +180,11 @@ namespace WELLEVIO
 				Game.Instance.Scene.AddScene(scene);
 			}
 			Audio.PlayMusic("music_settings_menu_loop_00");
-			// Back on the pause screen resumes and closes it, then re-arms Back to pause again.
-			// Unlike the previous handler, this one calls gameScene without a null check.
+			// Back on the pause screen resumes and closes it the same way as the scene's own previous
+			// button.
 			Game.Instance.BackAction = delegate ()
 			{
-				gameScene.Resume();
-				Game.Instance.Scene.RemoveScene(1);
-				Game.Instance.BackAction = delegate ()
-				{
-					if (gameScene != null)
-					{
-						gameScene.Pause();
-					}
-					ShowPauseScene(false);
-				};
+				scene.Signals.previous.Dispatch();
 			};
 			return scene;
 		}
