@@ -42,7 +42,7 @@ namespace WELLEVIO
             }
 			curve = curve * 0.6f + car.velocity.X * 0.036f + worldOffset;
 			// Caps the shift at 20 on either side.
-			curve = Math.Min(20, Math.Abs(curve)) * Math.Sign(curve);
+			curve = Mathf.Clamp(curve, -20, 20);
 			this.frontWheel.X += (curve - this.frontWheel.X) * ease;
 			// Rear parts move opposite to the front wheel so the bike looks turned.
 			this.rearWheel.X -= (this.rearWheel.X - -curve) * ease;

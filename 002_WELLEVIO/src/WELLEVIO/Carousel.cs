@@ -46,7 +46,6 @@ namespace WELLEVIO {
         private bool dragging;
         private bool animating;
 
-        private Vector2 lastTouch;
         private Vector2 pressTouch;
 
         public Carousel(int spacing = 300, bool wrap = true) {
@@ -62,7 +61,6 @@ namespace WELLEVIO {
 
             MouseDown = TouchStart = OnDown;
             MouseUp = TouchEnd = OnUp;
-            MouseMove = TouchMove = OnMove;
 
             holder = new Container();
 
@@ -315,15 +313,6 @@ namespace WELLEVIO {
             } else if (distance < -10) {
                 Next();
             }
-
-        }
-
-        private void OnMove(InteractionData e) {
-
-            if ( !dragging )
-                return;
-
-            lastTouch = e.Global;
 
         }
 

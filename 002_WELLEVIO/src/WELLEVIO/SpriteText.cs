@@ -167,20 +167,10 @@ namespace WELLEVIO
                 }
             }
 
-            // Let 1-glyph-text dynamically set own anchor to center of glyph.
-            if (Glyphs.Count == 1)
-            {
-                // A single glyph takes the stored anchor itself; with more glyphs the holder is
-                // offset by the stored anchor.
-                holder.X = 0;
-                holder.Y = 0;
-                Glyphs[0].SetAnchor(_anchor);
-            }
-            else
-            {
-                holder.X = -holder.Width * _anchor.X;
-                holder.Y = -holder.Height * _anchor.Y;
-            }
+            // The stored anchor goes to a single glyph itself, or offsets the holder of more glyphs.
+            holder.X = 0;
+            holder.Y = 0;
+            SetAnchor(_anchor);
         }
 
         public void SetTint(string hex)

@@ -47,7 +47,7 @@ namespace WELLEVIO
             curve += car.velocity.X * 0.036f + camDelta;
 
             //clamp steering angle
-            curve = Math.Min(20, Math.Abs(curve)) * Math.Sign(curve);
+            curve = Mathf.Clamp(curve, -20, 20);
 
             // Each part moves 6% of the remaining distance per call, so it eases in over frames
             // rather than snapping; the rear and mud guard lag further at 80% of that.

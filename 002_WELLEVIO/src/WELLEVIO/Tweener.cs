@@ -52,9 +52,9 @@ namespace WELLEVIO
         private static Func<T, T, float, T> Lerp<T>()
         {
             if (typeof(T) == typeof(float))
-                return (Func<T, T, float, T>)(object)new Func<float, float, float, float>((a, b, t) => a + (b - a) * t);
+                return (Func<T, T, float, T>)(object)new Func<float, float, float, float>(Mathf.Lerp);
             if (typeof(T) == typeof(Vector2))
-                return (Func<T, T, float, T>)(object)new Func<Vector2, Vector2, float, Vector2>((a, b, t) => a + (b - a) * t);
+                return (Func<T, T, float, T>)(object)new Func<Vector2, Vector2, float, Vector2>(Vector2.Lerp);
             throw new ArgumentException("Only float and Vector2 members can be tweened, not " + typeof(T));
         }
 
