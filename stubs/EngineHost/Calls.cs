@@ -61,7 +61,6 @@ namespace EngineHost
         {
             static void Internal_DebugConsoleLog(IntPtr msg) { Engine.Event("log " + Str(msg)); }
             // there is no renderer to draw debug lines on
-            static void Internal_DebugRemoveAllLines() { }
             static void Internal_DebugAddLine(Vector3 start, Vector3 end, Vector4 colour, float runTime) { }
         }
 

@@ -299,7 +299,6 @@ namespace WELLEVIO
         /// </summary>
         void DrawText(Text text)
         {
-            text.CalculateVertices();
             string s = text.GetText();
             SpriteFont font = text.Style.Font;
             if (font == null || string.IsNullOrEmpty(s))
