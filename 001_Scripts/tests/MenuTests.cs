@@ -26,6 +26,9 @@ public class MenuTests
         Level.Ui<EmptyComponent>("Options_VolumeString", "EscToolTip", "mouse", "MT", "MTClick", "MTBlank", "MMTitle", "ControlTitle",
             "Control_HTP", "OptionsTitle", "MasterVolumeTitle", "LevelSelectTitle", "CreditsTitle", "CreditsLogo",
             "Article01", "Article02", "Article03", "Article05", "Article06", "Article07", "Article08");
+        // The options title sits 1 above its panel's origin and is drawn twice as wide.
+        Level.Named("OptionsTitle").Position = new Vector3(0, 1, 0);
+        Level.Named("OptionsTitle").Widget(0).Scale = new Vector2(2, 1);
         for (int i = 0; i < 6; ++i)
             Engine.AddComponent<EmptyComponent>(Engine.CreateEntity("MM_P" + i, Engine.None, new Vector3(3 * (i % 3), -3 * (i / 3), 0)));
         Level.Ui<ButtonComponent>("MM_StartButton", "MM_OptionsButton", "MM_ControlsButton", "MM_CreditsButton", "MM_ExitButton",
@@ -90,8 +93,8 @@ public class MenuTests
         Engine.ScreenCenter = new Vector2(400, 300);
         Engine.LoadMap(Engine.MainMenuMap);
         Assert.Equal(new Vector3(3, -3, 0), Level.Named("Options").Position);
-        Assert.Equal(new Vector3(3, -3, 0), Level.Named("OptionsTitle").Position);
-        Assert.Equal(new Vector2(0.9f, 0.9f), Level.Named("OptionsTitle").Widget(0).Scale);
+        Assert.Equal(new Vector3(3, -2, 0), Level.Named("OptionsTitle").Position);
+        Assert.Equal(new Vector2(1.8f, 0.9f), Level.Named("OptionsTitle").Widget(0).Scale);
         Assert.Equal(new Vector2(0.9f, 0.9f), Level.Named("EscToolTip").Widget(0).Scale);
 
         Click("Options_PlusVolumeButton");

@@ -31,9 +31,7 @@ public class MenuJobTests : GameTest
     public void TitleOpensSettingsByMouseClosesThemByBackspaceAndPlaysByPad()
     {
         var splash = Top;
-        Click(splash, "settingsButton");
-        Show(() => Top is SettingsScene);
-        Run(1);
+        ToSettings();
         Tap(Keys.Back);
         Show(() => Top == splash);
         TapPad(Buttons.A); // on the play button, the first layer

@@ -84,13 +84,13 @@ public class ParticleTests
 
         // LevelSelectScene pre-warms the smoke with one 4000 s step: only the particles still alive remain.
         var smokeLayer = new Container();
-        var smoke = new Emitter(smokeLayer, new[] { TextureRegion2D.White }, new EmitterConfig(JToken.Parse(File.ReadAllText(ContentFile("particle_emitter_smoke_01.json")))));
+        var smoke = Make(smokeLayer, File.ReadAllText(ContentFile("particle_emitter_smoke_01.json")));
         smoke.Update(4000f);
         Assert.InRange(smokeLayer.Children.Count, 11, 17);
 
         // The menu stars spawn inside the spawnRect the scene sets after creating the emitter.
         var starLayer = new Container();
-        var stars = new Emitter(starLayer, new[] { TextureRegion2D.White }, new EmitterConfig(JToken.Parse(File.ReadAllText(ContentFile("particle_stars_menu_background_00.json")))));
+        var stars = Make(starLayer, File.ReadAllText(ContentFile("particle_stars_menu_background_00.json")));
         stars.spawnRect = new Rectangle(100, 0, 50, 30);
         stars.Update(1f);
         Assert.NotEmpty(starLayer.Children);
