@@ -25,10 +25,7 @@ public class Scripted_LightTag : Template
 
     public override void Update()
     {
-        // Runs every frame, so the light is forced off at intensity 45 whatever mStartLightState
-        // was.
-        SetLightState(false);
-        mLight.SetIntensity(45);
+
     }
 
     public void SetLightState(bool _isOn)

@@ -34,4 +34,15 @@ public class LightTests
         Assert.Equal(0f, Engine.Get(lampLight.goId).Light.Intensity);
         Assert.Equal(eEnemyState.Investigate, enemy.GetCurrentState());
     }
+
+    [Fact]
+    public void ALightSwitchedByTagKeepsTheStateItStartsIn()
+    {
+        var light = Level.Light(0, 0, 3);
+        Engine.AddComponent<Scripted_LightTag>(light.goId).mStartLightState = true;
+        Engine.StartAll();
+        Engine.Frames(3);
+        Assert.True(light.IsOn());
+        Assert.Equal(45f, Engine.Get(light.goId).Light.Intensity);
+    }
 }
