@@ -131,6 +131,18 @@ public class RaceModeJobTests : GameTest
     }
 
     [Fact]
+    public void ACrystalBridgeIsNotBuiltOverASteepRiseNorRightAfterAnOrbBridge()
+    {
+        var world = PlainWorld();
+        var track = (Track)world.Track;
+        var seed = new Seed("level9");
+        track.Segments[45].Point1.World.Y = track.Segments[45].Point0.World.Y + 400;
+        Assert.True(new BridgeCrystalSection(60, 20, world, track, seed).IsValid(5, "orbs"));
+        Assert.False(new BridgeCrystalSection(40, 20, world, track, seed).IsValid(5, "orbs"));
+        Assert.False(new BridgeCrystalSection(60, 20, world, track, seed).IsValid(5, "bridge_orbs"));
+    }
+
+    [Fact]
     public void AnEntityFlaggedForDestructionInViewLeavesTheWorld()
     {
         var world = PlainWorld();

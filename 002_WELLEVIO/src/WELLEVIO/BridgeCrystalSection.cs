@@ -53,9 +53,13 @@ namespace WELLEVIO
 			}
 		}
 
+		/// <summary>
+		/// Refused where a plain bridge is: after an orb bridge, or over a road that already slopes
+		/// more than 0.6 radians.
+		/// </summary>
 		public override bool IsValid (int sectionIndex, string lastSectionType)
 		{
-			return true;
+			return new BridgeSection (startIndex, length, world, track, seed).IsValid (sectionIndex, lastSectionType);
 		}
 	}
 }
