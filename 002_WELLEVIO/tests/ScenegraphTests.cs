@@ -73,6 +73,9 @@ public class ScenegraphTests
         }
         var below = Target("below", new Rectangle(600, 200, 400, 400));
         var top = Target("top", new Rectangle(700, 300, 400, 400));
+        top.SetPosition(700, 300);
+        var local = Vector2.Zero;
+        top.Click += data => local = data.Local;
         var hidden = Target("hidden", new Rectangle(0, 0, 1664, 768));
         hidden.Visible = false;
         var elsewhere = Target("elsewhere", new Rectangle(1300, 0, 200, 200));
@@ -89,6 +92,9 @@ public class ScenegraphTests
             GameRunner.Reset();
         }
         Assert.Equal(new[] { "top" }, clicks);
+        // The click's point on the node, in the virtual screen's units, whatever the window's size.
+        Assert.InRange(local.X, 99, 101);
+        Assert.InRange(local.Y, 99, 101);
     }
 
     [Fact]

@@ -115,7 +115,7 @@ namespace WELLEVIO.Core
                     // Global is updated after MouseMove fires, so handlers see the previous
                     // position.
                     data.Global = mouse.Position.ToVector2();
-                    data.Local = new Vector2(data.Global.X-node.WorldMatrix.Translation.X,data.Global.Y-node.WorldMatrix.Translation.Y);
+                    data.Local = ToVirtual(data.Global) - node.WorldMatrix.Translation;
 
                     if (node.StopPropagation)
                     {
@@ -213,7 +213,7 @@ namespace WELLEVIO.Core
                     
                     if(hit) {
                         iData.Global = touch.Position;
-                        iData.Local = new Vector2(iData.Global.X-node.WorldMatrix.Translation.X,iData.Global.Y-node.WorldMatrix.Translation.Y);
+                        iData.Local = ToVirtual(iData.Global) - node.WorldMatrix.Translation;
                     }
                     switch (touch.State)
                     {
@@ -249,6 +249,16 @@ namespace WELLEVIO.Core
                 }
             }
             return hit;
+        }
+
+        /// <summary>
+        /// A window point in virtual coordinates, through the letterbox as CheckMouse reads it.
+        /// </summary>
+        private Vector2 ToVirtual(Vector2 position)
+        {
+            Rectangle rendererBounds = Game.Instance.RendererBounds;
+            VirtualScreenDimensions virtualScreenDimensions = Game.Instance.VirtualScreenDimensions;
+            return new Vector2((position.X-rendererBounds.X) * ((float)virtualScreenDimensions.Width/(float)rendererBounds.Width), (position.Y-rendererBounds.Y) * ((float)virtualScreenDimensions.Height/(float)rendererBounds.Height));
         }
 
         private bool CheckHit(Rectangle target, Vector2 position)
