@@ -178,8 +178,7 @@ namespace WELLEVIO.Core
             if(touchCollection.Count > 0) {
                 foreach (TouchLocation touch in touchCollection)
                 {
-                    // Uses the node's current bounds, not the HitArea passed in as target.
-                    hit = CheckHit(node.GetBounds(), touch.Position);
+                    hit = CheckHit(target, touch.Position);
 
                     switch (touch.State)
                     {
